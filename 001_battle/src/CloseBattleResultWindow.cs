@@ -1,0 +1,16 @@
+using UnityEngine;
+
+using Rendering;
+using MileViaEngine;
+
+public class CloseBattleResultWindow : MonoBehaviour
+{
+	private void OnClick()
+	{
+		CuteTowers.thisStatic.uiBattlePlayer.resultWindow.ToggleAnimation(false);
+		// Set so that closing the window goes on to the town.
+		CuteTowers.thisStatic.uiBattlePlayer.resultWindow.goToTownAfterClose = true;
+
+		FindObjectOfType<WindowsPanel>().Close();
+	}
+}

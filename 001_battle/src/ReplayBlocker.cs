@@ -1,0 +1,10 @@
+using UnityEngine;
+using EngineExtensions;
+
+/// <summary>
+/// Holds only a collider reference and has no behaviour.
+/// </summary>
+public class ReplayBlocker : MonoBehaviour
+{
+    public BoxCollider boxCollider;
+}

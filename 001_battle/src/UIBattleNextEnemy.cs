@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it only tags its object.
+/// </summary>
+public class UIBattleNextEnemy : MonoBehaviour
+{
+}

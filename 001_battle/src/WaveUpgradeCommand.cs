@@ -1,0 +1,27 @@
+using System;
+using models.user;
+/// <summary>
+/// Starts a wave upgrade; only the wallet is updated from the reply.
+/// </summary>
+public class WaveUpgradeCommand : CommandBase<WaveUpgradeResult>
+{
+	private int waveId;
+	private int grade;
+
+	public WaveUpgradeCommand(int waveId, int grade)
+	{
+		this.waveId = waveId;
+		this.grade = grade;
+	}
+	protected override void OnSuccess(WaveUpgradeResult result, Action callback)
+	{
+		Server.UpdateContent(result.contentVersion);
+		UserModel um = UserModel.Instance;
+		um.wallet = result.wallet;
+		callback();
+	}
+	protected override string GetPath()
+	{
+		return "/wave/" + waveId + "/upgrade/" + grade;
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Earned comes first, so it is 0 and Purchased is 1.
+/// </summary>
+public enum AccrualType
+{
+	Earned,
+	Purchased
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no members; both listeners call only the Android wrapper.
+/// </summary>
+public class DevToDevAnticheatIOS
+{
+	
+}
