@@ -1,3 +1,4 @@
+using DevToDev;
 using models.content.building;
 using models.user;
 using System.Collections.Generic;

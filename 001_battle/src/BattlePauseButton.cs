@@ -1,5 +1,4 @@
 using UnityEngine;
-using MileViaEngine;
 
 public class BattlePauseButton : MonoBehaviour
 {

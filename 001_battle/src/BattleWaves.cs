@@ -7,11 +7,9 @@ using battle;
 using battle.Common;
 
 using Rendering;
-using BattleRenderingSystems;
+using Rendering.Systems;
 
-using MileViaEngine;
 
-using models.play;
 using models.user;
 using models.user.defense;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Rendering;
-using MileViaEngine;
 
 public class CloseBattleResultWindow : MonoBehaviour
 {

@@ -1,15 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using developer_console;
 using models;
 using models.content;
 using models.content.building;
 using models.user;
 using models.user.building;
 using models.user.spell;
-using models.content.conqueror;
-using models.conqueror;
 
 /// <summary>
 /// This holds the "show me how" coroutines. They share one set of arrows, so any hint can clear

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rendering.Towers;
 using DefenseContructor;
 
 public class DefenseBack2Town : MonoBehaviour 

@@ -1,10 +1,11 @@
 using UnityEngine;
+using models.user;
 using models.user.building;
 using models.user.defense;
 using DefenseContructor;
 using JsonFx.Json;
 using DevToDev;
-using Tutorial;
+using static Tutorial;
 
 /// <summary>
 /// Defence editor overlay: resource counters, tower and barrier limits, menu switching, tutorial

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rendering;
-using models.feastmoon;
 using models.content;
 using models.user;
 using models.user.defense;

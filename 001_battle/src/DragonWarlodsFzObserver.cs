@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Analytics;
-using DarkTonic.MasterAudio;
 using InsightCenter;
 /// <summary>
 /// Funzay callbacks: while the overlay is shown, NGUI and touch gesture input are switched off, and

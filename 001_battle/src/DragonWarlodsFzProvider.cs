@@ -1,6 +1,4 @@
 using UnityEngine;
-using Analytics;
-using DarkTonic.MasterAudio;
 using InsightCenter;
 
 public class DragonWarlodsFzProvider: MonoBehaviour, InsightCenter.IFzProvider

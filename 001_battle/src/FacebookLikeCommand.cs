@@ -1,3 +1,4 @@
+using DevToDev;
 using System;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using DevToDev;
 using System;
 using System.Collections.Generic;
 using models.user;
@@ -87,7 +88,7 @@ public class FacebookUtil : MonoBehaviour {
     /// </summary>
     public static void OpenGraph(StoryType type, string title, System.Action callback)
     {
-        var url = "http://203.0.113.10:8080/share/fb?type=" + type.objectType + "&title=" + title;
+        var url = "http://" + (Environment.GetEnvironmentVariable("FB_SHARE_HOST") ?? "127.0.0.1:8080") + "/share/fb?type=" + type.objectType + "&title=" + title;
         var path = "/me/cutetowers:" + type.actionType;
         FB.API(path, Facebook.HttpMethod.POST, result =>
         {

@@ -3,7 +3,6 @@ using models.content.building;
 using models.user;
 using models.user.building;
 using models.user.defense;
-using models.user.level;
 using UnityEngine;
 
 /// <summary>

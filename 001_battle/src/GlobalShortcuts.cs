@@ -16,8 +16,8 @@ public class GlobalShortcuts : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             DragonWarlodsFzObserver dragonWarlodsFz = FindObjectOfType<DragonWarlodsFzObserver>();
-            // The press is ignored while this observer's isDaltariaShown is set.
-            if (dragonWarlodsFz != null && dragonWarlodsFz.isDaltariaShown)
+            // The press is ignored while this observer's isFunzayShown is set.
+            if (dragonWarlodsFz != null && dragonWarlodsFz.isFunzayShown)
             {
                 return;
             }

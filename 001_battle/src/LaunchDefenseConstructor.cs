@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using MileViaEngine;
 using DefenseContructor;
 
 public class LaunchDefenseConstructor : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Rendering;
-using MileViaEngine;
 
 /// <summary>
 /// Flies the battle camera along a clip by parenting it under this object, then hands control back

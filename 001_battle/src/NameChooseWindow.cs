@@ -76,6 +76,16 @@ public class NameChooseWindow : MonoBehaviour
 		RefreshSocialButtons();
 
 		inputLabel.GetComponent<TextBoxTap>().OnTextBoxTap += NameChooseWindow_OnTextBoxTap;
+		EventDelegate.Add(okButton.onClick, SendName);
+	}
+
+	/// <summary>
+	/// OK sends the typed name; the window closes once the server has stored it, and a refused
+	/// name shows the server's error.
+	/// </summary>
+	void SendName()
+	{
+		new NameCommand(inputLabel.text).Run(null, result => FindObjectOfType<WindowsPanel>().Close(), error => error.Show());
 	}
 
 	void NameChooseWindow_OnTextBoxTap ()

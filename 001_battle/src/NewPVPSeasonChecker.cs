@@ -1,3 +1,4 @@
+using DevToDev;
 using UnityEngine;
 using System;
 using models.user;

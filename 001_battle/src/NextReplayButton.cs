@@ -1,23 +1,13 @@
 using UnityEngine;
 
-using P31RestKit;
 using battle;
 using battle.Common;
 using models.user;
 using models.user.battle;
-using tower;
-using units;
-using flags;
-using track;
-using battle.states;
 
 using Rendering;
-using BattleRenderingSystems;
 using Rendering.Systems;
-using Rendering.Systems.Attacks;
-using Rendering.Systems.Abilities;
 
-using MileViaEngine;
 
 /// <summary>
 /// Replaces the current battle with the replay of the last entry in replayArray.

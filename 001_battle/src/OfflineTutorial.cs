@@ -11,6 +11,7 @@ using models.user.building;
 using models.user.defense;
 using models.user.queue;
 using JsonFx.Json;
+using Command.user;
 
 public static class OfflineTutorial
 {

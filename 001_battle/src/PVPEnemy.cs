@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using models;
-using EngineExtensions;
 using Rendering;
 using DevToDev;
 using models.content.building;

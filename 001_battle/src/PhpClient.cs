@@ -9,7 +9,6 @@ using models.content.building;
 using models.user.queue;
 using models.user.building;
 using UnityEngine;
-using models.userproxy;
 using models.content.town;
 using models.user.battle;
 

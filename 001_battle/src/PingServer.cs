@@ -7,7 +7,7 @@ public class PingServer : MonoBehaviour
 {
 	public static PingServer instance;
 	private float lastPingTime;
-	private float pingInterval = 120f;
+	public float pingInterval = 120f;
 
 	public void ResetTimer()
 	{
@@ -52,7 +52,7 @@ public class PingServer : MonoBehaviour
 		}
 	}
 
-	private void SendPing()
+	public void SendPing()
 	{
 		var cmd = new PingCommand();
 		cmd.Run(null, null, null);

@@ -5,11 +5,11 @@ using models.user;
 using System.Collections;
 using models.content;
 using models.content.town;
+using TownModel = models.content.town.TownModel;
 using models.content.building;
 using System.Collections.Generic;
 using models.user.building;
 using models.user.queue;
-using models.user.alliance;
 using System.Linq;
 
 public class PlayerTownStructure : MonoBehaviour
@@ -41,6 +41,11 @@ public class PlayerTownStructure : MonoBehaviour
 	public AvailableUpgradeListWindow upgradeListWindow;
 	public AvailableUpgradesButton availableUpgradesButton;
 	public UITownSpellTowerWindow spellTowerWindow;
+	public Window spellsWindow;
+	public UITownGarrisonTowersWindow garrisonTowers;
+	public GarrisonUnitsWindow garrisonUnits;
+	public UITownSquadUpgradeWindow squadUpgrade;
+	public UITownUnitSquareMenu unitSquareMenu;
 	public Window mapChooserWindow;
 	public UITownYesNoWindow yesNoWindow;
 	public UITownConvertWindow convertWindow;
@@ -527,6 +532,75 @@ public class PlayerTownStructure : MonoBehaviour
 		}
 
 		return unitSet;
+	}
+	
+	/// <summary>
+	/// A unit goes to battle once it is hired or queued for hiring.
+	/// </summary>
+	public bool IsUnitSelectedForBattle(int unitID)
+	{
+		return UserModel.Instance.GetUnitById(unitID).count > 0 || GetQueueSizeForId(unitID) > 0;
+	}
+
+	/// <summary>
+	/// Queues one unit for hiring under the same rules as the town square: an unlocked unit, at
+	/// most three unit types, room in the castle's unit limit, and its food (missing food is
+	/// offered for crystals, and the unit is then queued from that offer).
+	/// </summary>
+	public bool AddBattleUnit(int unitID)
+	{
+		if (!UserModel.Instance.GetUnlockedUnits().Contains(unitID))
+			return false;
+
+		var hiredAndQueued = GetHiredAndQueuedUnits();
+		if (!hiredAndQueued.Contains(unitID) && hiredAndQueued.Count >= 3)
+			return false;
+
+		var castle = BuildingModel.GetById(1).grades[UserModel.Instance.GetBuildingWithId(1).grade - 1];
+		if (castle.unitQueueTotalUnits != null && UserModel.Instance.GetHiredUnitsCount() + GetQueueSize() >= castle.unitQueueTotalUnits.Value)
+			return false;
+
+		int foodCost = GetUnitCostFood(unitID);
+		int lackFood = foodCost - iron.CurrentValue;
+		if (lackFood > 0)
+		{
+			showMeHow.SetBuyResources(0, lackFood, 0, 0, () => {
+				int remainedCrystals = ProjectSettingsDbResources.GetRemainedCrystalsAfterExchange(0, lackFood, 0, 0);
+				if (remainedCrystals >= 0)
+				{
+					iron.AnimateByValue(lackFood - foodCost, 1.5f);
+					QueueBattleUnit(unitID);
+				}
+				else
+				{
+					showMeHow.SetBuyCrystals(-remainedCrystals);
+				}
+			});
+			return false;
+		}
+
+		iron.AnimateByValue(-foodCost, 1.5f);
+		QueueBattleUnit(unitID);
+		return true;
+	}
+
+	private void QueueBattleUnit(int unitID)
+	{
+		AddUnitQueueAction(new QueueAction(unitID, 1));
+		if (GetQueueSize() == 1)
+			SendUnitQueueActionBuffer();
+	}
+
+	/// <summary>
+	/// Takes one queued unit of this type off the hiring queue; hired units stay in the hand.
+	/// </summary>
+	public bool RemoveBattleUnit(int unitID)
+	{
+		if (GetQueueSizeForId(unitID) < 1)
+			return false;
+
+		AddUnitQueueAction(new QueueAction(unitID, 0));
+		return true;
 	}
 	
 	public int GetQueueIdByIndex(int index)

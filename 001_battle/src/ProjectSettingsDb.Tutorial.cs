@@ -1,3 +1,4 @@
+using DevToDev;
 public static class ProjectSettingsDbTutorial {
 	/// <summary>
 	/// Steps listed here are treated as not needing the highlight overlay. Both are map-node steps

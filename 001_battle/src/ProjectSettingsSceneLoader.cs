@@ -1,3 +1,4 @@
+using DevToDev;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -58,8 +59,12 @@ public sealed class ProjectSettingsSceneLoader : MonoBehaviour
 
     public static bool authorized;
 
-    public void Waiting(bool on)
+    public void Waiting(bool on = true)
     {
+        if (null != trobber)
+        {
+            trobber.SetActive(on);
+        }
     }
 
     /// <summary>

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using Rendering.Components;
-using Rendering.NGUIComponents;
-using Rendering.NGUIComponents.UnitWindow;
 using Rendering.Utilities;
-using Rendering.Visual.Attacks;
 using models.content;
 using models.user;
 

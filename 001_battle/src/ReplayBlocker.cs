@@ -1,5 +1,4 @@
 using UnityEngine;
-using EngineExtensions;
 
 /// <summary>
 /// Holds only a collider reference and has no behaviour.

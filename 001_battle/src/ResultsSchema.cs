@@ -1,5 +1,4 @@
 using JsonFx.Json;
-using JsonFx.Serialization.Resolvers;
 using System.Collections.Generic;
 using models.user;
 using models.user.queue;

@@ -555,7 +555,7 @@ public class ShowMeHow : MonoBehaviour
 	void SetMentorSprite(Tutorial.TooltipMentor tooltip_mentor, Tutorial.TooltipMentorPosition tooltip_mentor_position)
 	{
 		// With the mentor off, mentorName is left as it was.
-		if (tooltip_mentor == Tutorial.TooltipMentor.off)
+		if (tooltip_mentor == Tutorial.TooltipMentor.none)
 		{
 			mentor.gameObject.SetActive(false);
 			return;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Tutorial;
+using static Tutorial;
 
 /**
  * This class represents the click area of some object (like a button or a building)
@@ -110,7 +110,7 @@ public class TargetProxy : MonoBehaviour
         // The arrow is placed while the proxy has the target's exact size. The 40 unit margin is
         // added only afterwards.
         UpdateWidget(0);
-        if (tooltip.pointDirection != PointDirection.none)
+        if (tooltip.pointDirection != TooltipArrowDirection.none)
         {
             TooltipSystem.PointAtTransform(ref arrow, transform, tooltip.pointDirection, wobbly_arrow);
         }

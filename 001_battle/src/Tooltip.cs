@@ -1,5 +1,5 @@
 using System;
-using Tutorial;
+using static Tutorial;
 using UnityEngine;
 
 
@@ -53,8 +53,16 @@ public class Tooltip : MonoBehaviour
     /// The label is anchored to the mentor sprite, so SetMentorSprite must run before
     /// SetTooltipLabel.
     /// </summary>
-    public Tooltip ShowForced(TooltipType type, bool wobbly_arrow = true, bool removeBeforeShow = false)
+    public Tooltip ShowForced(TooltipType type, bool wobbly_arrow = true, bool removeBeforeShow = false, bool ignore_finish = false, bool require_proxy = false)
     {
+        // A step that requires its click proxy is not shown while its point object is missing.
+        string pointObject = Tutorial.tooltipDict[type].pointObject;
+        if (require_proxy && !string.IsNullOrEmpty(pointObject) && null == GameObject.Find(pointObject)) return null;
+
+        // The step on screen is finished first, unless the caller keeps it (several click
+        // proxies at once, or a step re-shown over itself).
+        if (!ignore_finish) Finish();
+
         if (removeBeforeShow)
         {
             TooltipSystem.RemoveTooltip(type);

@@ -1,9 +1,8 @@
+using DevToDev;
 using UnityEngine;
-using dbs;
+using Command.user;
 using System.Collections;
-using commands;
 using System;
-using requests;
 using models.user;
 
 /// <summary>

@@ -1,7 +1,7 @@
+using DevToDev;
 using UnityEngine;
-using dbs;
+using Command.user;
 using System.Collections;
-using commands;
 using System;
 using models.user;
 

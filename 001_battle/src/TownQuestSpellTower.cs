@@ -1,9 +1,6 @@
 using UnityEngine;
-using dbs;
 using System.Collections;
-using commands;
 using models.user;
-using requests;
 
 /// <summary>
 /// Town quest spell tower.

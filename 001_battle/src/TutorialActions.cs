@@ -1,3 +1,4 @@
+using DevToDev;
 using UnityEngine;
 using System;
 using System.Collections;
@@ -7,13 +8,11 @@ using Rendering;
 using entity_components = battle.Components;
 using entity_systems = battle.Systems;
 using battle;
-using battle.Pathfinder;
 using defense_models = models.user.defense;
 using content = models.content;
 using models.user;
 using models.user.building;
 using models.content.building;
-using twitter;
 
 
 static public class TutorialActions
@@ -657,17 +656,17 @@ static public class TutorialActions
 					if (0 < unit_slots[0].GetId())
 						if (ai_type == content.UnitType.Warrior || ai_type == content.UnitType.Archer)
 							if (0 < CuteTowers.thisStatic.systemPlayer.unitSlots[unit_slots[0].GetId()].count)
-								arrow1 = DbShowMeHow.PointAt(unit_slots[0].gameObject, Tutorial.TooltipArrowDirection.down, left_or_right: false);
+								arrow1 = DbShowMeHow.PointAt(unit_slots[0].gameObject, Tutorial.TooltipArrowDirection.down, autoDestroy: false);
 
 					if (0 < unit_slots[1].GetId())
 						if (ai_type == content.UnitType.Mage || ai_type == content.UnitType.Archer)
 							if (0 < CuteTowers.thisStatic.systemPlayer.unitSlots[unit_slots[1].GetId()].count)
-								arrow2 = DbShowMeHow.PointAt(unit_slots[1].gameObject, Tutorial.TooltipArrowDirection.down, left_or_right: false);
+								arrow2 = DbShowMeHow.PointAt(unit_slots[1].gameObject, Tutorial.TooltipArrowDirection.down, autoDestroy: false);
 
 					if (0 < unit_slots[2].GetId())
 						if (ai_type == content.UnitType.Warrior || ai_type == content.UnitType.Mage)
 							if (0 < CuteTowers.thisStatic.systemPlayer.unitSlots[unit_slots[2].GetId()].count)
-								arrow3 = DbShowMeHow.PointAt(unit_slots[2].gameObject, Tutorial.TooltipArrowDirection.down, left_or_right: false);
+								arrow3 = DbShowMeHow.PointAt(unit_slots[2].gameObject, Tutorial.TooltipArrowDirection.down, autoDestroy: false);
 
 					// Nothing worth pointing at: wait for the next drop in health.
 					if (null == arrow1 && null == arrow2 && null == arrow3)
@@ -772,11 +771,11 @@ static public class TutorialActions
 				UISprite arrow3 = null;
 
 				if (0 < unit_slots[0].GetId() && 0 < CuteTowers.thisStatic.systemPlayer.unitSlots[unit_slots[0].GetId()].count)
-				arrow1 = DbShowMeHow.PointAt(unit_slots[0].gameObject, Tutorial.TooltipArrowDirection.down, left_or_right: false);
+				arrow1 = DbShowMeHow.PointAt(unit_slots[0].gameObject, Tutorial.TooltipArrowDirection.down, autoDestroy: false);
 				if (0 < unit_slots[1].GetId() && 0 < CuteTowers.thisStatic.systemPlayer.unitSlots[unit_slots[1].GetId()].count)
-				arrow2 = DbShowMeHow.PointAt(unit_slots[1].gameObject, Tutorial.TooltipArrowDirection.down, left_or_right: false);
+				arrow2 = DbShowMeHow.PointAt(unit_slots[1].gameObject, Tutorial.TooltipArrowDirection.down, autoDestroy: false);
 				if (0 < unit_slots[2].GetId() && 0 < CuteTowers.thisStatic.systemPlayer.unitSlots[unit_slots[2].GetId()].count)
-				arrow3 = DbShowMeHow.PointAt(unit_slots[2].gameObject, Tutorial.TooltipArrowDirection.down, left_or_right: false);
+				arrow3 = DbShowMeHow.PointAt(unit_slots[2].gameObject, Tutorial.TooltipArrowDirection.down, autoDestroy: false);
 				if (null == arrow1 && null == arrow2 && null == arrow3) yield break;
 
 				requestedUnitId = -1;
@@ -2606,7 +2605,7 @@ static public class TutorialActions
             yield return CoroutineHandler.StartCoroutine_Static(DbShowMeHow.GotCrystalsForSocials(DbShowMeHow.SocialType.Twitter));
         }
 
-        TutorialEndPostFinishAction();
+        new TutorialFinishCommand().Run(null, result => TutorialEndPostFinishAction());
     }
 
     private static void TutorialEndPostFinishAction()

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using BattleRenderingSystems;
-using battle.settings;
 using models.user.queue;
-using MileViaEngine;
-using P31.DB;
 using DefenseContructor;
 using System.Collections.Generic;
 

@@ -1,3 +1,4 @@
+using DevToDev;
 using models.user.queue;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using DevToDev;
 using System.Collections.Generic;
 using System;
 using models.user;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using BaseModels;
-using BaseIO;
-using Constants;
 
 using Rendering;
 
@@ -46,7 +43,7 @@ public class UIBattleAvailableLoot : MonoBehaviour
 		this.goldLabel.GetComponent<ResourceStructure>().CurrentValue = 0;
 	}
 
-    public void TweenIn(EventDelegate.Callback callback)
+    public void TweenIn(EventDelegate.Callback callback = null)
     {
         TweenPosition twPos = null;
         // The target is 300 minus the current local position, and "from" is pinned to that
@@ -68,7 +65,7 @@ public class UIBattleAvailableLoot : MonoBehaviour
             }
         }, true);
     }
-    public void TweenOut(EventDelegate.Callback callback)
+    public void TweenOut(EventDelegate.Callback callback = null)
     {
         TweenPosition twPos = null;
         twPos = TweenPosition.Begin(gameObject, 0.5f, new Vector3(300f, 0f) - gameObject.transform.localPosition);

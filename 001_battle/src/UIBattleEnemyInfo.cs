@@ -2,15 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BaseModels;
-using BaseModels.Db;
-using BaseModels.Db.User;
 using models.user.building;
 using models.content;
 using models.content.level;
 using Rendering;
-using BaseIO;
-using Constants;
 
 /// <summary>
 /// Enemy panel for choose and visit modes. LateUpdate hides it in any other mode.

@@ -1,7 +1,4 @@
 using UnityEngine;
-using BaseModels;
-using Constants;
-using BaseIO;
 
 
 /// <summary>

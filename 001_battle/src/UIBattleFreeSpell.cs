@@ -1,6 +1,4 @@
 using UnityEngine;
-using BaseModels;
-using Constants;
 using models.content;
 
 

@@ -45,6 +45,7 @@ public class UIBattlePlayer : MonoBehaviour
 	public UIButton timeScaleButton;
 
 	public UIBattleMinimap minimapNode;
+	public TweenAlpha enemyNexusBlinkAnimationTween;
 
 	public UISlider playerNexusHpSlider;
 	public UILabel playerNexusHpLabel;

@@ -1,14 +1,6 @@
 using UnityEngine;
-using models.wallet;
 using models.user;
-using models.units;
-using models.enemies;
-using Utility;
-using ServerClientCommunication.Commands;
 using JsonFx.Json;
-using models.story;
-using models.economy;
-using models.towers;
 
 /// <summary>
 /// Fills the result window for campaign or PVP outcomes and opens it; closing it can lead back to

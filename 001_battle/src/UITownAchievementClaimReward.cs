@@ -1,5 +1,6 @@
+using DevToDev;
 using models.user;
-using models.user.commandresult;
+using Command.user;
 using models.content;
 using UnityEngine;
 

@@ -1,9 +1,6 @@
-using Engine.Helpers;
-using Engine.Localization;
 
 using models.content;
 using models.user;
-using models.user.commandresult;
 
 using System;
 using System.Collections;

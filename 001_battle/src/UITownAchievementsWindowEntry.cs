@@ -1,4 +1,3 @@
-using Engine.Localization;
 
 using models.content;
 

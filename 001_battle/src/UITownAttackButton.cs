@@ -1,4 +1,3 @@
-using mimevel.utils;
 
 using System;
 

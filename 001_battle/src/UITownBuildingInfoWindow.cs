@@ -1,3 +1,4 @@
+using DevToDev;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,6 +8,7 @@ using models;
 using models.content;
 using models.content.building;
 using models.content.town;
+using TownModel = models.content.town.TownModel;
 using models.user;
 using models.user.building;
 
@@ -563,7 +565,7 @@ public class UITownBuildingInfoWindow : MonoBehaviour
             // the max grade's limit and 0 at a limit of 1000 (1000 * .001 = 1). For example,
             // 10,000 out of 1,000,000 gives ln 10 / ln 1000 = 0.33.
             progressBar1.slider.value = (float) Math.Log(currentResourceLimit*.001, maxResourceLimit*.001);
-            progressBar1.progressLabel.text = EngineExtensions.FormatNumber(currentResourceLimit, false);
+            progressBar1.progressLabel.text = UnityExtensions.FormatNumber(currentResourceLimit, false);
         }
         else
         {
@@ -599,7 +601,7 @@ public class UITownBuildingInfoWindow : MonoBehaviour
         {
             progressBar2.midSprite.fillAmount = 1;
             progressBar2.slider.value = 1f*currentUnitQueueLimitSize/maxUnitQueueLimitSize;
-            progressBar2.progressLabel.text = EngineExtensions.FormatNumber(currentUnitQueueLimitSize, false);
+            progressBar2.progressLabel.text = UnityExtensions.FormatNumber(currentUnitQueueLimitSize, false);
         }
         else
         {
@@ -613,7 +615,7 @@ public class UITownBuildingInfoWindow : MonoBehaviour
             {
                 // Skip animation
                 progressBar2.slider.value = 1f*currentUnitQueueLimitSize/maxUnitQueueLimitSize;
-                progressBar2.progressLabel.text = EngineExtensions.FormatNumber(currentUnitQueueLimitSize, false);
+                progressBar2.progressLabel.text = UnityExtensions.FormatNumber(currentUnitQueueLimitSize, false);
             }
             else
             {
@@ -711,7 +713,7 @@ public class UITownBuildingInfoWindow : MonoBehaviour
             
             progressBar1.midSprite.fillAmount = 1;
             progressBar1.slider.value = 1;
-            progressBar1.progressLabel.text = EngineExtensions.FormatNumber(currentResourceLimit, false);
+            progressBar1.progressLabel.text = UnityExtensions.FormatNumber(currentResourceLimit, false);
         }
         else
         {
@@ -723,7 +725,7 @@ public class UITownBuildingInfoWindow : MonoBehaviour
             // shows the first grade's value.
             if (slot.grade == 0)
             {
-                progressBar1.progressLabel.text = EngineExtensions.FormatNumber(nextResourceLimit, false);
+                progressBar1.progressLabel.text = UnityExtensions.FormatNumber(nextResourceLimit, false);
                 var startValue =
                     0;
                 // Same log scale as the castle bar, but with a .02 factor, so a limit of 50 maps
@@ -778,7 +780,7 @@ public class UITownBuildingInfoWindow : MonoBehaviour
         {
             progressBar2.midSprite.fillAmount = 1;
             progressBar2.slider.value = (float) Math.Log(currentResourceTick*4, maxResourceTick*4);
-            progressBar2.progressLabel.text = EngineExtensions.FormatNumber(currentResourceTick*100, false);
+            progressBar2.progressLabel.text = UnityExtensions.FormatNumber(currentResourceTick*100, false);
         }
         else
         {
@@ -788,7 +790,7 @@ public class UITownBuildingInfoWindow : MonoBehaviour
 
             if (slot.grade == 0)
             {
-                progressBar2.progressLabel.text = EngineExtensions.FormatNumber(nextResourceTick*100, false);
+                progressBar2.progressLabel.text = UnityExtensions.FormatNumber(nextResourceTick*100, false);
                 var startValue =
                     0;
                 var endValue =
@@ -957,14 +959,14 @@ public class UITownBuildingInfoWindow : MonoBehaviour
         {
             progressBar0.midSprite.fillAmount = 1;
             progressBar0.slider.value = (float) Math.Log(currentCastleHP*.02, maxCastleHP*.02);
-            progressBar0.progressLabel.text = EngineExtensions.FormatNumber(currentCastleHP, false);
+            progressBar0.progressLabel.text = UnityExtensions.FormatNumber(currentCastleHP, false);
         }
         else
         {
             var previousCastleHP = itemPreviousGrade.nexusHealth ?? 0;
             if (slot.grade == 0)
             {
-                progressBar0.progressLabel.text = EngineExtensions.FormatNumber(previousCastleHP, false);
+                progressBar0.progressLabel.text = UnityExtensions.FormatNumber(previousCastleHP, false);
 
                 var startValue = (float) Math.Log(1.2f, maxCastleHP*.02);;
                 var endValue = (float) Math.Log(previousCastleHP*.02, maxCastleHP*.02);;

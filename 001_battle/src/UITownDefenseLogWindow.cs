@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using extensions;
 using models.user;
 using UnityEngine;
 using models;

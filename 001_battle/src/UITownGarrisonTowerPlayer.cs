@@ -1,3 +1,4 @@
+using DevToDev;
 using System;
 using models.user;
 using UnityEngine;
@@ -127,8 +128,8 @@ public class UITownGarrisonTowerPlayer : MonoBehaviour
 			
 			// Costs are looked up with -1 as the second argument, the same call BuyTower uses, so
 			// the button shows what will be charged.
-			this.labelStoneCostButton.text = PlayerTownStructure.thisStatic.GetTowerCostStone(this.towerID, -1).ToString();
-			this.labelWoodCostButton.text = PlayerTownStructure.thisStatic.GetTowerCostWood(this.towerID, -1).ToString();
+			this.labelStoneCostButton.text = PlayerTownStructure.GetTowerCostStone(this.towerID, -1).ToString();
+			this.labelWoodCostButton.text = PlayerTownStructure.GetTowerCostWood(this.towerID, -1).ToString();
 			
 			this.topOverlay.enabled = true;
 			this.labelCaption.gameObject.SetActive(true);
@@ -214,8 +215,8 @@ public class UITownGarrisonTowerPlayer : MonoBehaviour
 	
 	private void BuyTower()
 	{
-		this.costStone = PlayerTownStructure.thisStatic.GetTowerCostStone(this.towerID, -1);
-		this.costWood = PlayerTownStructure.thisStatic.GetTowerCostWood(this.towerID, -1);
+		this.costStone = PlayerTownStructure.GetTowerCostStone(this.towerID, -1);
+		this.costWood = PlayerTownStructure.GetTowerCostWood(this.towerID, -1);
 		WalletModel wallet = UserModel.Instance.wallet;
 		
 		// On a shortfall only the missing wood and stone go to the crystal exchange. The owned

@@ -66,8 +66,8 @@ public class UITownGarrisonTowerShop : MonoBehaviour
 		{
 			this.towerSprite.spriteName = ProjectSettingsDbUnits.sprites[this.towerID];
 			
-			var stoneCost = PlayerTownStructure.thisStatic.GetTowerCostStone(towerID, -1);
-			var woodCost = PlayerTownStructure.thisStatic.GetTowerCostWood(towerID, -1);
+			var stoneCost = PlayerTownStructure.GetTowerCostStone(towerID, -1);
+			var woodCost = PlayerTownStructure.GetTowerCostWood(towerID, -1);
 			this.labelStoneCostTower.text = stoneCost.ToString();
 			this.labelWoodCostTower.text = woodCost.ToString();
 			

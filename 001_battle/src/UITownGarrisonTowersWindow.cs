@@ -112,7 +112,7 @@ public class UITownGarrisonTowersWindow : MonoBehaviour
 	{
 		int castleID = 11;
 		BuildingSlot castleSlot = UserModel.Instance.GetBuildingWithId(castleID);
-		List<UnitSlot> playerTowerSlots = UserModel.Instance.defense.towers;
+		UnitSlot[] playerTowerSlots = UserModel.Instance.defense.towers;
 		
 		int towersAvailable = 0;
 		// Three player slots are assumed. The building grade caps how many saved towers count as

@@ -1,5 +1,6 @@
+using DevToDev;
 using models.user;
-using system.network.commands;
+using Command.user;
 using System;
 using UnityEngine;
 

@@ -1,27 +1,16 @@
 using System;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using com.daltanex;
-using ExitGames.Client.Photon;
 using JetBrains.Annotations;
 using models;
-using models.content.action;
 using models.content.building;
-using models.content.drop;
-using models.content.quest;
-using models.content.spell;
-using models.content.unit;
 using UnityEngine;
 using models.user;
 using models.user.building;
-using models.user.events;
-using models.user.pvp;
-using models.user.quest;
 using models.user.spell;
-using models.user.unit;
-using models.user.unit.rune;
 
 
 /// <summary>
@@ -30,6 +19,22 @@ using models.user.unit.rune;
 /// </summary>
 public class UITownMapBuildingStructure : MonoBehaviour
 {
+	/// <summary>
+	/// The tutorial's names of the building ids.
+	/// </summary>
+	public enum Ids
+	{
+		GoldMine = BuildingName.GoldMine,
+		Farm = BuildingName.Farm,
+		Sawmill = BuildingName.Sawmill,
+		Quarry = BuildingName.Quarry,
+		SpellTower = BuildingName.SpellTower,
+		ArcherTower = BuildingName.Archers,
+		MageTower = BuildingName.Mages,
+		Workshop = BuildingName.Workshop,
+		GargisonTurret1 = BuildingName.Garrison
+	}
+
 	public int buildingId;
 	public BuildingType type;
 	public string textureFolder;

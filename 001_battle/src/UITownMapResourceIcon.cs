@@ -1,4 +1,5 @@
 using UnityEngine;
+using Command.user;
 
 /// <summary>
 /// Tap target on a resource building. A tap collects what the building has gathered and floats the

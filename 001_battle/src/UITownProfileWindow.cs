@@ -140,7 +140,7 @@ public class UITownProfileWindow : MonoBehaviour
 			ratingLabel.text = result.rating.ToString();
 
 			// The league is derived from rating here rather than read from the result.
-			leagueSprite.spriteName = "league_" + TownModel.Instance.GetLeagueByRating(result.rating);
+			leagueSprite.spriteName = "league_" + models.content.town.TownModel.Instance.GetLeagueByRating(result.rating);
 
 			// For example, 23 missions gives 0.5 and "50%". The int cast truncates, so 45 gives
 			// "97%".

@@ -9,6 +9,8 @@ using models.user.defense;
 public class UITownSiegeButton : MonoBehaviour
 {
     public UILabel labelGold;
+    public Window nameWindow;
+    public PVPEnemyWindow pvpEnemyWindow;
 
     private int startGoldCost;
     private int spentGold;
@@ -32,6 +34,14 @@ public class UITownSiegeButton : MonoBehaviour
 		// The tutorial battle is chosen only while the local PvP win count is zero, read each time
 		// the button is enabled.
 		isTutorial = ProjectSettingsDbAchievements.GetMetric(MetricName.PvpWinCountLocal) == 0;
+	}
+
+	/// <summary>
+	/// Reads the attack price and the tutorial state again, as enabling the button does.
+	/// </summary>
+	public void RefreshCost()
+	{
+		OnEnable();
 	}
 
 	private void OnClick()

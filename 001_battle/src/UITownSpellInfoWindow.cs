@@ -1,3 +1,4 @@
+using DevToDev;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
@@ -77,6 +78,12 @@ public class UITownSpellInfoWindow : MonoBehaviour {
 	private									UIEventListener		scrollArrowLeftListener	= null;
 
     private bool                            isAvailable = false;
+
+	/// <summary>
+	/// Cleared by the spell tower's upgrade button, which opens the window to upgrade the spell.
+	/// </summary>
+	[HideInInspector]
+	public bool IsInfo = true;
 
 	public void OpenWindow() {
 		if (window == null) {

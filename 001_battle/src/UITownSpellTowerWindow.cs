@@ -1,4 +1,6 @@
+using DevToDev;
 using UnityEngine;
+using Command.user;
 
 /// <summary>
 /// Spell shop with one entry per spell. Purchases are collected while the window is open and sent

@@ -1,3 +1,4 @@
+using DevToDev;
 using models.content;
 using models.user;
 using models.user.defense;

@@ -64,8 +64,8 @@ public class UITownSquareMenuUnit : MonoBehaviour
 			overlay.SetActive(true);
 			spriteLock.gameObject.SetActive(false);
 
-			labelGold.text = PlayerTownStructure.thisStatic.GetUnitCostGold(unitID).ToString();
-			labelFood.text = PlayerTownStructure.thisStatic.GetUnitCostFood(unitID).ToString();
+			labelGold.text = PlayerTownStructure.GetUnitCostGold(unitID).ToString();
+			labelFood.text = PlayerTownStructure.GetUnitCostFood(unitID).ToString();
 
 			// Selected units reuse the grey tint used for locked ones.
 			GetComponent<UISprite>().color = PlayerTownStructure.thisStatic.IsUnitSelectedForBattle(unitID) ? selectedColor : normalColor;

@@ -99,7 +99,7 @@ public class UITownSquareWindowUnit : MonoBehaviour
             this.GetComponent<UISprite>().color = disabledFrameColor;
 
             // The label shows the food price of a single unit.
-            int costFoodOneUnit = PlayerTownStructure.GetUnitCostFood( this.unitID, queueIndex: -1);
+            int costFoodOneUnit = PlayerTownStructure.GetUnitCostFood( this.unitID, forGrade: -1);
 
             if ( this.priceLabel != null){
                 this.priceLabel.text = costFoodOneUnit.ToString();

@@ -69,7 +69,7 @@ public class UITownTopPlayersWindow : MonoBehaviour
 			foreach (var leader in leaders)
 			{
 				i++;
-				AddEntry(i, leader.name, leader.attacksWon, leader.defencesWon, leader.rating);
+				AddEntry(i, leader.name, leader.pvpWon, leader.defWin, leader.rating);
 			}
 
 			if (neighbours.Count > 0)
@@ -78,7 +78,7 @@ public class UITownTopPlayersWindow : MonoBehaviour
 
 				foreach (var neighbour in neighbours)
 				{
-					AddEntry(neighbour.position, neighbour.name, neighbour.attacksWon, neighbour.defencesWon, neighbour.rating);
+					AddEntry(neighbour.rank, neighbour.name, neighbour.pvpWon, neighbour.defWin, neighbour.rating);
 				}
 			}
 

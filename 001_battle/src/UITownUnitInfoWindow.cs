@@ -1,3 +1,4 @@
+using DevToDev;
 using models.content;
 using models.content.building;
 using models.user;

@@ -126,7 +126,7 @@ public class UnitSettingsRangeAction : MonoBehaviour
 		}
 
 		// While moving toward the target, the held projectile is discarded instead of launched.
-		if (effects.entity_ai.state == ComponentAiState.MoveToTarget)
+		if (effects.entity_ai.state == ComponentAi.State.Move)
 		{
 			OnDestroyProjectile();
 			return;

@@ -1,6 +1,4 @@
 using System;
-using models.content.ugc;
-using models.pve;
 using models.user;
 using models.user.building;
 using UnityEngine;

@@ -16,6 +16,15 @@ public class UnitsSetCommand : CommandBase<UnitsSetResult>
 		this.waveId = waveId;
 		this.unitId = unitId;
 	}
+	/// <summary>
+	/// Sets the wave's units slot by slot: the ids go as the POST body, the front one in the path.
+	/// </summary>
+	public UnitsSetCommand(int waveId, System.Collections.Generic.List<int> unitIds) : base(CommandMethod.POST)
+	{
+		this.waveId = waveId;
+		this.unitId = unitIds.Count > 0 ? unitIds[0] : 0;
+		data = unitIds;
+	}
 	protected override void OnSuccess(UnitsSetResult result, Action callback)
 	{
 		Server.UpdateContent(result.contentVersion);

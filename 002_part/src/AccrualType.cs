@@ -4,5 +4,10 @@
 public enum AccrualType
 {
 	Earned,
-	Purchased
+	Purchased,
+	BONUS,
+	PAYMENT,
+	IN_GAME_PURCHASE,
+	QUEST_REWARD,
+	USER_IAP
 }

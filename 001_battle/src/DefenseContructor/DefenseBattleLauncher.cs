@@ -5,8 +5,8 @@ using models.content.level;
 using Rendering;
 using models.user.defense;
 using models.content.building;
-using Rendering.Towers;
 using models.user.battle;
+using PingSingleton = PingServer;
 
 namespace DefenseContructor
 {
@@ -62,7 +62,7 @@ public class DefenseBattleLauncher : MonoBehaviour {
         HashSet<int> towers_ids = new HashSet<int>();
         foreach(var node in defense_objects)
         {
-            if (node.object_type == (int)NodeViewType.TOWER)
+            if (node.object_type == (int)DefenseModel.NodeType.tower)
             {
                 towers_ids.Add(node.object_id);
             }

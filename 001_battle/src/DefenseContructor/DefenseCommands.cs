@@ -1,4 +1,5 @@
 using JsonFx.Json;
+using Command.user;
 using models.user;
 using models.user.defense;
 using System.Collections.Generic;

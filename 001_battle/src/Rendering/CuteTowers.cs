@@ -28,6 +28,7 @@ namespace Rendering
 		const int unitTickClick = 1;
 		const int spellTickCast = 30;
 		public static CuteTowers thisStatic;
+		public static UnitTypeHelperVisual unitTypeHelper;
 		[NonSerialized] public bool auto_start = true;
 
 		[NonSerialized] public UIBattlePlayer uiBattlePlayer;
@@ -60,6 +61,11 @@ namespace Rendering
 		[NonSerialized] public SystemPlayer systemPlayer;
 		[NonSerialized] public bool initialized;
 		[NonSerialized] public bool stopped;
+
+		/// <summary>
+		/// World position of the search grid's logic origin.
+		/// </summary>
+		public Vector3 searchGridZeroPoint { get { return battleEngine.searchGrid.GetByLogic(new Vector2i(0, 0)).world_position.ToVector3(); } }
 
 		/* reward display */
 
@@ -788,7 +794,7 @@ namespace Rendering
                         nexusHealth = BuildingModel.GetById((int)ProjectSettings.BuildingType.Nexus).grades[UserModel.Instance.buildings.Where(x => x.id == (int)ProjectSettings.BuildingType.Nexus).FirstOrDefault().grade - 1].nexusHealth.Value;
 				    }
 					// Shown as full health over full health, e.g. 200/200.
-					thisStatic.uiBattlePlayer.playerNexusHpLabel.text = string.Format("{0}/{0}", EngineExtensions.FormatNumber(nexusHealth, false));
+					thisStatic.uiBattlePlayer.playerNexusHpLabel.text = string.Format("{0}/{0}", UnityExtensions.FormatNumber(nexusHealth, false));
 				}
 				else if (IsEnemyVisitMode)
 				{
@@ -984,7 +990,7 @@ namespace Rendering
 
 		bool IsChoosingEnded { get { return choosingEnded; } }
 
-		void ConsumeUnits(PlayerActions playerActions)
+		public void ConsumeUnits(PlayerActions playerActions)
 		{
 			foreach (var frame in playerActions.frames.Values)
 			{

@@ -4,7 +4,6 @@ using Rendering.Systems;
 using Pf;
 using battle.Systems;
 using battle.Components;
-using Battle.Singletones;
 
 namespace Rendering
 {
@@ -253,7 +252,7 @@ namespace Rendering
         private void SendDamage()
         {
             // Effects play in any state, but the damage message goes out only while attacking.
-            if (entity_ai.state != ComponentAiState.Attack)
+            if (entity_ai.state != ComponentAi.State.Attack)
             {
                 return ;
             }

@@ -3,11 +3,9 @@ using System.Linq;
 using battle.Common;
 using battle.Components;
 using battle.EntityEngine;
-using battle.Extensions;
 using battle.Systems;
 using battle.Templates;
 using battle.Utilities;
-using battle.Utills;
 using models.content;
 using models.content.level;
 using models.content.town;
@@ -18,7 +16,6 @@ using models.user.spell;
 using models.user;
 using Pf;
 using System;
-using models.user.unit;
 using Rendering.Components;
 using Rendering.Pathfinding;
 using Rendering.Systems;
@@ -88,7 +85,7 @@ namespace battle
         public LevelModel level;
         List<SpellModel> spellModels;
         EconomicsModel economics;
-        public TownModel town;
+        public models.content.town.TownModel town;
         public IGameEndedDelegate gameEndedDelegate;
         Vector2i mapSize;
         public UnitTypeHelperBase unitTypeHelper;
@@ -109,6 +106,11 @@ namespace battle
         public Entity playerNexus;
         Entity enemyNexus;
 
+        public Engine Engine { get { return engine; } }
+        public HexGrid SearchGrid { get { return searchGrid; } }
+        public SystemCheckWinner SystemCheckWinner { get { return systemCheckWinner; } }
+        public SystemPlayer SystemPlayer { get { return systemPlayer; } }
+
         int playerNexusHealth;
         int enemyNexusHealth;
         Vector2i playerNexusPosition;
@@ -128,7 +130,7 @@ namespace battle
         public BattleEngine(BattleModel battle,
             LevelModel level,
             EconomicsModel economics,
-            TownModel town,
+            models.content.town.TownModel town,
             IGameEndedDelegate gameEndedDelegate,
             UnitTypeHelperBase unitTypeHelper,
             List<SpellSlotModel> spellSlots,
@@ -493,7 +495,7 @@ namespace battle
                         foreach (var defObj in battle.enemyDefense.objects)
                         {
                             if (defObj == null) continue;
-                            if (defObj.object_type != DefenseObjectType.Trap) continue;
+                            if (defObj.object_type != (int)DefenseModel.NodeType.tower) continue;
                             enemyInitTowers.Add(new Unit { id = defObj.object_id, x = defObj.x, y = defObj.y });
                         }
                     }
@@ -600,7 +602,7 @@ namespace battle
 
                 foreach (var defObj in battle.enemyDefense.objects)
                 {
-                    if (defObj.object_type != DefenseObjectType.Obstacle) continue;
+                    if (defObj.object_type != (int)DefenseModel.NodeType.barrier) continue;
                     var obstacle = new Obstacle { id = 12, x = defObj.x, y = defObj.y, height = 1, width = 1 };
                     obstacleNodes.Add(defObj, obstacle);
                     obstacles.Add(obstacle);
@@ -613,7 +615,7 @@ namespace battle
                 var board = new DefenseNodeModel[white_width * white_depth];
                 foreach (var defObj in battle.enemyDefense.objects)
                 {
-                    if (defObj.object_type != DefenseObjectType.Obstacle && defObj.object_type != DefenseObjectType.Trap) continue;
+                    if (defObj.object_type != (int)DefenseModel.NodeType.barrier && defObj.object_type != (int)DefenseModel.NodeType.tower) continue;
                     // Worked example: an object at x = 7, y = 2 gives z = 1 and column (7 - 1) / 2
                     // = 3, so index 1 * 46 + 3 = 49. Going back, x = 3 * 2 + 1 = 7 and y = 1 * 2 =
                     // 2.
@@ -645,12 +647,12 @@ namespace battle
                     {
                         var currUpperIndex = z * white_width + x;
                         var currLowerIndex = (z + 1) * white_width + x;
-                        if (board[currUpperIndex].object_type != DefenseObjectType.Obstacle) continue;
-                        if (board[currLowerIndex].object_type != DefenseObjectType.Obstacle) continue;
+                        if (board[currUpperIndex].object_type != (int)DefenseModel.NodeType.barrier) continue;
+                        if (board[currLowerIndex].object_type != (int)DefenseModel.NodeType.barrier) continue;
                         var upperIndex = z * white_width + x + 1;
-                        if (board[upperIndex].object_type != DefenseObjectType.Empty) continue;
+                        if (board[upperIndex].object_type != (int)DefenseModel.NodeType.none) continue;
                         board[upperIndex].object_id = -1;
-                        board[upperIndex].object_type = DefenseObjectType.Obstacle;
+                        board[upperIndex].object_type = (int)DefenseModel.NodeType.barrier;
                         var obstacle = new Obstacle { id = board[upperIndex].object_id, x = board[upperIndex].x, y = board[upperIndex].y, height = 1, width = 1 };
                         obstacleNodes.Add(board[upperIndex], obstacle);
                         obstacles.Add(obstacle);
@@ -665,12 +667,12 @@ namespace battle
                     {
                         var currUpperIndex = z * white_width + x;
                         var currLowerIndex = (z - 1) * white_width + x;
-                        if (board[currUpperIndex].object_type != DefenseObjectType.Obstacle) continue;
-                        if (board[currLowerIndex].object_type != DefenseObjectType.Obstacle) continue;
+                        if (board[currUpperIndex].object_type != (int)DefenseModel.NodeType.barrier) continue;
+                        if (board[currLowerIndex].object_type != (int)DefenseModel.NodeType.barrier) continue;
                         var upperIndex = z * white_width + x + 1;
-                        if (board[upperIndex].object_type != DefenseObjectType.Empty) continue;
+                        if (board[upperIndex].object_type != (int)DefenseModel.NodeType.none) continue;
                         board[upperIndex].object_id = -1;
-                        board[upperIndex].object_type = DefenseObjectType.Obstacle;
+                        board[upperIndex].object_type = (int)DefenseModel.NodeType.barrier;
                         var obstacle = new Obstacle { id = board[upperIndex].object_id, x = board[upperIndex].x, y = board[upperIndex].y, height = 1, width = 1 };
                         obstacleNodes.Add(board[upperIndex], obstacle);
                         obstacles.Add(obstacle);
@@ -698,8 +700,8 @@ namespace battle
                             if (shiftX < 0 || shiftX >= white_width || shiftZ < 0 || shiftZ >= white_depth) continue;
                             var shiftDefObj = board[shiftZ * white_width + shiftX];
 
-                            if (defObj.object_type != DefenseObjectType.Obstacle) continue;
-                            if (shiftDefObj.object_type != DefenseObjectType.Obstacle) continue;
+                            if (defObj.object_type != (int)DefenseModel.NodeType.barrier) continue;
+                            if (shiftDefObj.object_type != (int)DefenseModel.NodeType.barrier) continue;
 
                             modObstacles.Add(obstacleNodes[defObj]);
                             modObstacles.Add(obstacleNodes[shiftDefObj]);
@@ -1079,7 +1081,7 @@ namespace battle
             if (!isEnemyMode)
             {
                 // setup battle buttons
-                var town = models.user.UserModel.Instance.GetBuildingWithId(BuildingId.Spellbook);
+                var town = models.user.UserModel.Instance.GetBuildingWithId((int)models.content.building.BuildingName.SpellTower);
                 var _spells = town.GetAllSpells();
                 for (int spellIndex = 0; spellIndex < _spells.Length; spellIndex++)
                 {

@@ -1,3 +1,4 @@
+using DevToDev;
 using models.user;
 using System;
 

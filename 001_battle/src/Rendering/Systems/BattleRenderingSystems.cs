@@ -5,7 +5,6 @@ using UnityEngine;
 using battle;
 using battle.Common;
 using battle.EntityEngine;
-using battle.EntityEngine.Components;
 using battle.Components;
 using Rendering.Components;
 

@@ -36,7 +36,7 @@ namespace Rendering.Systems
 			var node = NodeUnityMotion.Create(entity);
 			if(null != node)
 			{
-				var positionRealInitial = battleEngine.SearchGrid.GetByLogical(node.transform.Position).positionReal;
+				var positionRealInitial = battleEngine.SearchGrid.GetByLogic(node.transform.Position).world_position;
 				node.motion.OriginPositionReal = positionRealInitial;
 				node.motion.TargetPositionReal = positionRealInitial;
 				// Dictionary.Add throws if the same entity is attached twice without a detach in
@@ -73,7 +73,7 @@ namespace Rendering.Systems
 				// infinite step.
 				node.motion.Advance += 1f / (float) duration;
 
-				var positionReal = Vector3dFloat.Lerp(node.motion.OriginPositionReal, node.motion.TargetPositionReal, node.motion.Advance);
+				var positionReal = Vector3f.Lerp(node.motion.OriginPositionReal, node.motion.TargetPositionReal, node.motion.Advance);
 				node.unityGameObject.instanceTransform.position = positionReal.ToVector3();
 			}
 		}

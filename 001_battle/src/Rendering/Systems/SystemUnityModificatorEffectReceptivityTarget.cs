@@ -4,7 +4,6 @@ using battle;
 using battle.Components;
 using battle.EntityEngine;
 using Rendering.Components;
-using Rendering.Systems.Engine;
 
 
 namespace Rendering.Systems

@@ -3,7 +3,6 @@ using UnityEngine;
 using battle;
 using battle.Components;
 using battle.EntityEngine;
-using Rendering.Systems.Engine;
 using Rendering.Components;
 
 

@@ -24,6 +24,28 @@ namespace battle.Common
             return a.x * b.x + a.y * b.y + a.z * b.z;
         }
 
+        /// <summary>
+        /// Dot product with itself: (3, 0, 4) gives 25.
+        /// </summary>
+        public float MagnitudeSquared()
+        {
+            return Dot(this, this);
+        }
+
+        /// <summary>
+        /// Point on the line from a to b at t, with t clamped to 0..1: 0.5 gives the midpoint and
+        /// any t past 1 gives b.
+        /// </summary>
+        public static Vector3f Lerp(Vector3f a, Vector3f b, float t)
+        {
+            return a + (b - a) * System.Math.Max(0f, System.Math.Min(1f, t));
+        }
+
+        public UnityEngine.Vector3 ToVector3()
+        {
+            return new UnityEngine.Vector3(x, y, z);
+        }
+
         public static Vector3f operator +(Vector3f a, Vector3f b)
         {
             Vector3f result;

@@ -17,7 +17,11 @@ namespace battle.Components
             Idle,
             Move,
             MeleeAction,
-            RangedAction
+            RangedAction,
+            // Read by the sensor, projectile launcher and health systems; no system sets them.
+            Dead,
+            SPAWNING,
+            Attack
         }
 
         public int tick = 100;
@@ -27,6 +31,15 @@ namespace battle.Components
         public int actionPoints;        
         public bool stateChange;
         public State state;
+
+        /// <summary>
+        /// Updates the current action lasts: period is paid back at tick points per update, so
+        /// period 300 at tick 10 gives 30. 0 while tick is 0.
+        /// </summary>
+        public int duration
+        {
+            get { return tick == 0 ? 0 : period / tick; }
+        }
 
         private Entity entity;
 

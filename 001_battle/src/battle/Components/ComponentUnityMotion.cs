@@ -10,6 +10,10 @@ namespace battle.Components
     {
         public Vector3f OriginPositionReal = new Vector3f(0, 0, 0);
         public Vector3f TargetPositionReal = new Vector3f(0, 0, 0);
+        /// <summary>
+        /// How far the drawn position has gone from origin to target, 0 to 1.
+        /// </summary>
+        public float Advance;
 
         private Entity entity;
 

@@ -39,5 +39,15 @@ namespace battle.EntityEngine
             components.TryGetValue(typeof(T), out component);
             return (T)component;
         }
+
+        /// <summary>
+        /// The same lookup by a type given at run time; callers cast the result.
+        /// </summary>
+        public IComponent GetComponent(Type type)
+        {
+            IComponent component = null;
+            components.TryGetValue(type, out component);
+            return component;
+        }
     }
 }

@@ -8,6 +8,6 @@ namespace battle.Pathfinding
 		/// <summary>
 		/// Returns the heuristic cost for an integer direction.
 		/// </summary>
-		int invoke(Vector2dInteger direction);
+		int invoke(Vector2i direction);
 	}
 }

@@ -109,7 +109,6 @@ namespace battle.Systems
             Position = selfTransform.Position,
           };
           modificator_entity.AttachComponent(projectileTransform);
-          newEntities.Add(modificator_entity);
 
           // The launcher is created on first shot and holds only the latest projectile.
           ComponentProjectileLauncher projectile_launcher = entity.GetComponent<ComponentProjectileLauncher>();

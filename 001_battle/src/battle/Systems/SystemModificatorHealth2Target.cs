@@ -163,7 +163,7 @@ namespace battle.Systems
 								continue;
 							// In PVP only EntityUnit defence objects are counted, and they count
 							// as towers for both level weight and tower count.
-							if(item.object_type != (int)Common.BattleObjectTypeEnum.EntityUnit)
+							if(item.object_type != (int)models.user.defense.DefenseModel.NodeType.tower)
 								continue;
 							int unit_grade_health_1 = battleEngine.GetUnitGradeHealth(item.object_id, 1);
 							int unit_grade_damage_1 = battleEngine.GetUnitGradeDamage(item.object_id, 1);

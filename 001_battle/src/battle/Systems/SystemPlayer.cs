@@ -54,6 +54,7 @@ namespace battle.Systems
 
         public float energy_float = 0;
         public int energy_int = 0;
+        public float energy { get { return energy_float; } }
         public int energyCap;
         public int energyTimer = 0;
         public int energyTimerDuration;

@@ -3,7 +3,6 @@ using battle.Components;
 using battle.Common;
 using battle.EntityEngine;
 using battle.Systems;
-using Helpers;
 using models;
 using models.content;
 using Pf;

@@ -2,6 +2,7 @@ using battle.Common;
 using battle.Components;
 using battle.EntityEngine;
 using battle.Pathfinding;
+using Pf;
 using models.content;
 
 namespace battle.Templates
@@ -39,14 +40,14 @@ namespace battle.Templates
 		/// Builds the simulation-side tower entity only; rendering components are attached
 		/// separately by CreateVisual.
 		/// </summary>
-		public Entity Create(SearchGrid searchGrid, BattleEngine engine, int team, int seekingTeam, Vector2dInteger position)
+		public Entity Create(HexGrid searchGrid, BattleEngine engine, int team, int seekingTeam, Vector2i position)
 		{
 			var entity = new Entity(name);
 			
 			var componentAiModel = new ComponentAiModel();
-			// The multiplier is looked up per team, so the same stats can hit differently for each
+			// The damage grade is looked up per team, so the same stats can hit differently for each
 			// side.
-			componentAiModel.powerMultiplier = engine.GetUnitPowerMultiplier(stats, team);
+			componentAiModel.powerRange = stats.GetRangePower(engine.GetUnitGradeDamage(stats.unitId, team));
 			componentAiModel.stats = stats;
 			// Narrowed to sbyte, so team numbers must stay within -128..127.
 			componentAiModel.targetTeamNumber = (sbyte) seekingTeam;
@@ -69,7 +70,7 @@ namespace battle.Templates
 		/// Adds the Unity-side components to an entity already made by Create; it must run after
 		/// Create on the same entity.
 		/// </summary>
-		public void CreateVisual(Entity entity, SearchGrid searchGrid, BattleEngine engine, int team, int seekingTeam, Vector2dInteger position)
+		public void CreateVisual(Entity entity, HexGrid searchGrid, BattleEngine engine, int team, int seekingTeam, Vector2i position)
 		{
 			entity.AttachComponent(new Rendering.Components.ComponentUnityAnimator());
 			entity.AttachComponent(new Rendering.Components.ComponentUnityGameObject());

@@ -6,6 +6,13 @@ namespace models.content
 	/// </summary>
 	public class AchievementModel
 	{
+		public enum TypeId
+		{
+			BuildSpelllTower1st = 7,
+			BattleWin1st = 52,
+			Defenses1st = models.user.MetricType.pvp_def
+		}
+
 		public int achievementId;
 		public string googleId;
 		public int achievementGroup;

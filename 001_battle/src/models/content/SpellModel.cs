@@ -7,6 +7,14 @@ namespace models.content
 {
 	public class SpellModel
 	{
+		/// <summary>
+		/// FireSpell is the free spell, SpellName.Cannon.
+		/// </summary>
+		public enum TypeId
+		{
+			FireSpell = SpellName.Cannon
+		}
+
 		public int spellId;
 		public int goldPrice;
 		public int crystalPrice;

@@ -95,6 +95,16 @@ namespace models.content
 			AttackType.Target, AttackType.Target, AttackType.Area
 		};
 
+		/// <summary>
+		/// Unit ids of the first tier of each human unit type.
+		/// </summary>
+		public enum TypeId
+		{
+			Warrior = 1,
+			Archer = 4,
+			Mage = 7
+		}
+
 		public int unitId;
 		public int? battleGoldPrice;
 		public int? battleFoodPrice;

@@ -1,10 +1,9 @@
+using DevToDev;
 using System.Collections.Generic;
 using models.user.defense;
 using models.user.spell;
 using models.user.building;
 using models.user.queue;
-using system.datetime;
-using system.reflection;
 using UnityEngine;
 
 namespace models.user {
@@ -29,6 +28,11 @@ namespace models.user {
 		public List<MissionInfo> missionInfo;
 		
 		public DefenseModel defense2;
+		public DefenseModel defense {
+			get {
+				return defense2;
+			}
+		}
 		
 		public string name;
 		public long[] dailyPvp;

@@ -18,6 +18,14 @@ namespace models.content.building
 		Garrison,
 		Embassy_Elves,
 		Embassy_Dwarves,
-		Embassy_Desertians
+		Embassy_Desertians,
+		// Town map pieces with an id but no building content; the map gives them no caption and no tap.
+		Crypt,
+		SecureVault,
+		Port,
+		// Older names of the melee, distance and magic unit buildings.
+		KnightsHall = Warriors,
+		Catapult = Archers,
+		Lair = Mages
 	}
 }

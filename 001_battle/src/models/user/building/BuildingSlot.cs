@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using commands.CheckBuildingUpgrade;
-using commands.CheckUnitUpgrade;
+using Command.user;
 using models.user.spell;
 using JsonFx.Json;
 using UnityEngine;
@@ -180,6 +179,12 @@ namespace models.user.building
             {
                 return this.IsBuildingUpgrading || this.IsInnerUpgrading;
             }
+        }
+
+        [JsonIgnore]
+        public bool IsUpgrading
+        {
+            get { return this.IsBuildingUpgrading; }
         }
 
         [JsonIgnore]

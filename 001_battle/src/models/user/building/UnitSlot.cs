@@ -1,4 +1,3 @@
-using system.datetime;
 using JsonFx.Json;
 using models.content;
 using System;
@@ -15,6 +14,18 @@ namespace models.user.building {
 
 		public int id;
 		public int count;
+		/// <summary>
+		/// Star grade of the unit as the server sends it; the train and tower upgrade replies set it.
+		/// </summary>
+		public int grade;
+
+		/// <summary>
+		/// canNotBeTrainedReason codes, as UnitModel.CanBeTrainedAtGrade returns them.
+		/// </summary>
+		public static class CanNotBeFinishedReason {
+			public const int HireBuildingIsUpgraded = 4;
+			public const int AnotherUpgradeInProgress = 5;
+		}
 		
 		/// <summary>
 		/// These two fields are filled as a side effect of reading CanBeTrained and are never

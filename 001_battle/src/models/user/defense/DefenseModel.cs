@@ -39,6 +39,7 @@ namespace models.user.defense
         /// Three zeroed entries by default.
         /// </summary>
         public int[] units = new int[3];
+        public int moraleGrade;
     }
 
 

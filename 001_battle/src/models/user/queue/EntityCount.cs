@@ -1,4 +1,3 @@
-using JsonFx.Serialization;
 
 namespace models.user.queue
 {

@@ -1,0 +1,8 @@
+// Stand-in for NGUI's RealTime: time that ignores the time scale, read from UnityEngine.Time's unscaled values.
+using UnityEngine;
+
+public class RealTime : MonoBehaviour
+{
+    public static float time { get { return Time.realtimeSinceStartup; } }
+    public static float deltaTime { get { return Time.unscaledDeltaTime; } }
+}

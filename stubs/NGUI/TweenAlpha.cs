@@ -1,0 +1,46 @@
+// Stand-in for NGUI's TweenAlpha: tweens the alpha of the widget or panel on its object (see UITweener: it jumps to the end).
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+    public float from = 1f;
+    public float to = 1f;
+
+    float mValue = 1f;
+
+    UIRect target
+    {
+        get
+        {
+            UIRect rect = GetComponent<UIRect>();
+            return rect != null ? rect : GetComponentInChildren<UIRect>();
+        }
+    }
+
+    // An object with no widget or panel keeps the value for itself.
+    public float value
+    {
+        get
+        {
+            UIRect rect = target;
+            return rect != null ? rect.alpha : mValue;
+        }
+        set
+        {
+            mValue = value;
+            UIRect rect = target;
+            if (rect != null) rect.alpha = value;
+        }
+    }
+
+    protected override void OnUpdate(float factor, bool isFinished) { value = from + (to - from) * factor; }
+
+    public static TweenAlpha Begin(GameObject go, float duration, float alpha)
+    {
+        TweenAlpha comp = Begin<TweenAlpha>(go, duration);
+        comp.from = comp.value;
+        comp.to = alpha;
+        comp.FinishIfInstant();
+        return comp;
+    }
+}

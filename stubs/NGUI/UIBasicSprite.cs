@@ -1,0 +1,22 @@
+// Stand-in for NGUI's UIBasicSprite: the sprite type and fill amount that UISprite and UITexture keep.
+using UnityEngine;
+
+public abstract class UIBasicSprite : UIWidget
+{
+    public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
+
+    [SerializeField] protected Type mType = Type.Simple;
+    [SerializeField] protected float mFillAmount = 1.0f;
+
+    public virtual Type type
+    {
+        get { return mType; }
+        set { mType = value; }
+    }
+
+    public float fillAmount
+    {
+        get { return mFillAmount; }
+        set { mFillAmount = Mathf.Clamp01(value); }
+    }
+}
