@@ -1,0 +1,158 @@
+// The start (host): a console program that does the Unity engine's part for the game. It builds the
+// scenes (Scenes.cs), runs frames, and reads lines from standard input so a person can act as the player:
+//   tap <path>      taps the object ("Root/child/child", or a name) through UICamera.Tap
+//   frames <N>      runs N frames of 0.1 s;  wait <seconds> runs frames for that long
+//   show            prints what the screen shows: scene, windows, tooltips, labels, bars, buttons
+//   key <KeyCode>   presses a key for the next frame;  quit
+// Options: --server starts the game server stand-in in-process on a free port (else GAME_SERVER_URL is
+// used); --state <dir> keeps PlayerPrefs and the persistent data there (default host/state).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Program
+	{
+		public const float delta = 0.1f;
+
+		public static int Main(string[] args)
+		{
+			string state = System.IO.Path.Combine("host", "state");
+			bool server = false;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] == "--server") server = true;
+				else if (args[i] == "--state" && i + 1 < args.Length) state = args[++i];
+				else { Console.Error.WriteLine("usage: Host [--server] [--state <dir>]"); return 2; }
+			}
+			SetState(state);
+			GameServer.Server gameServer = server ? GameServer.Server.Start(0) : null;
+			if (gameServer != null)
+			{
+				CommandManager.serverUrl = gameServer.Url;
+				Console.WriteLine("server " + gameServer.Url);
+			}
+			try
+			{
+				Start();
+				string scene = null;
+				for (string line = ""; line != null && !EngineLoop.quitRequested; line = Console.ReadLine())
+				{
+					if (!Execute(line, Console.Out)) break;
+					if (scene != Application.loadedLevelName)
+						Console.WriteLine("scene " + (scene = Application.loadedLevelName));
+				}
+			}
+			finally
+			{
+				if (gameServer != null) gameServer.Stop();
+			}
+			return 0;
+		}
+
+		// PlayerPrefs and persistent data in dir, unless the environment names them already.
+		public static void SetState(string dir)
+		{
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS")))
+				Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", System.IO.Path.GetFullPath(System.IO.Path.Combine(dir, "PlayerPrefs.json")));
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")))
+				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Path.GetFullPath(System.IO.Path.Combine(dir, "persistent")));
+		}
+
+		// Registers the scenes and loads the first.
+		public static void Start()
+		{
+			Scenes.Register();
+			EngineLoop.LoadScene("Startup");
+		}
+
+		// One frame; while a command waits for the server, its reply gets some real time (game time
+		// moves with the frames only).
+		public static void Frame()
+		{
+			EngineLoop.Frame(delta);
+			if (CommandManager.commandInProgress != null)
+				Thread.Sleep(20);
+		}
+
+		public static bool Execute(string line, TextWriter output)
+		{
+			string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+			string arg = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "":
+					break;
+				case "quit":
+					return false;
+				case "frames":
+					for (int i = int.Parse(arg); i > 0; i--) Frame();
+					break;
+				case "wait":
+					for (float t = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture); t > 0; t -= delta) Frame();
+					break;
+				case "show":
+					Show(output);
+					break;
+				case "tap":
+					GameObject go = FindPath(arg);
+					output.WriteLine(go == null ? "no object " + arg : UICamera.Tap(go) ? "tapped " + Path(go.transform) : "tap refused by " + Path(go.transform));
+					Frame();
+					break;
+				case "key":
+					EngineLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+					Frame();
+					break;
+				default:
+					output.WriteLine("unknown line: " + line + " (tap <path>, frames <N>, wait <seconds>, show, key <KeyCode>, quit)");
+					break;
+			}
+			return true;
+		}
+
+		// The active object at "Root/child/child", or else the active object whose path ends so.
+		public static GameObject FindPath(string path)
+		{
+			GameObject go = GameObject.Find(path);
+			if (go != null) return go;
+			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			{
+				string p = Path(t);
+				if (p.EndsWith("/" + path)) return t.gameObject;
+			}
+			return null;
+		}
+
+		public static string Path(Transform t)
+		{
+			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+		}
+
+		// What the screen shows: the scene, the open windows, the tutorial's tooltip, the labels with text,
+		// the bars and the buttons.
+		public static void Show(TextWriter output)
+		{
+			var lines = new StringBuilder();
+			lines.AppendLine("scene " + Application.loadedLevelName);
+			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			{
+				Window w = t.GetComponent<Window>();
+				if (w != null || t.name.EndsWith("window", StringComparison.OrdinalIgnoreCase))
+					lines.AppendLine("window " + Path(t) + (w == null || string.IsNullOrEmpty(w.header) ? "" : " [" + w.header + "]"));
+			}
+			foreach (Tooltip t in UnityEngine.Object.FindObjectsOfType<Tooltip>())
+				lines.AppendLine("tooltip " + Path(t.transform) + " [" + t.tooltipType + "]");
+			foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
+				if (!string.IsNullOrEmpty(l.text)) lines.AppendLine("label " + Path(l.transform) + ": " + l.text);
+			foreach (UIProgressBar b in UnityEngine.Object.FindObjectsOfType<UIProgressBar>())
+				lines.AppendLine("bar " + Path(b.transform) + ": " + Mathf.FloorToInt(b.value * 100) + "%");
+			foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
+				lines.AppendLine("button " + Path(b.transform) + (b.isEnabled ? "" : " (off)"));
+			output.Write(lines.ToString());
+		}
+	}
+}
