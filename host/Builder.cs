@@ -148,8 +148,9 @@ namespace Host
 		// Fills the serialized fields of a game's own component or [Serializable] object as a scene file
 		// would: strings "", lists empty, [Serializable] objects new, assets blank; a GameObject or
 		// component field gets a new child named after the field (a prefab when the field is named like
-		// one), an array of them three (one deeper down); a game's own component reuses a root of the
-		// scene, or a singleton or window it already has; a window starts hidden under the windows panel.
+		// one), an array of them three (one deeper down, none of an abstract type); a game's own
+		// component reuses a root of the scene, or a singleton or window it already has; a window starts
+		// hidden under the windows panel.
 		// Values already set stay; object fields hidden from the editor or set by the component's own
 		// code (Wiring) are left to it (arrays of them empty); then the components its code expects beside it or on its
 		// fields' objects are added (Wiring).
@@ -174,7 +175,7 @@ namespace Host
 						Type et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
 						if (value == null)
 						{
-							int n = !ft.IsArray || byCode ? 0 : IsObjectField(et) ? (depth < 2 ? 3 : 1) : IsGame(et) && et.IsClass && et.IsDefined(typeof(SerializableAttribute), false) ? 1 : 0;
+							int n = !ft.IsArray || byCode ? 0 : IsObjectField(et) && !et.IsAbstract ? (depth < 2 ? 3 : 1) : IsGame(et) && et.IsClass && et.IsDefined(typeof(SerializableAttribute), false) ? 1 : 0;
 							value = ft.IsArray ? (object)Array.CreateInstance(et, n) : Activator.CreateInstance(ft);
 							if (!ft.IsArray)
 								for (int i = 0; i < n; i++) ((IList)value).Add(null);

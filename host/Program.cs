@@ -4,8 +4,12 @@
 //   frames <N>      runs N frames of 0.1 s;  wait <seconds> runs frames for that long
 //   show            prints what the screen shows: scene, windows, tooltips, labels, bars, buttons
 //   key <KeyCode>   presses a key for the next frame;  quit
+//   touch <path>    a finger taps the screen where the camera sees the object (FingerGestures)
+//   drag <dx> <dy>  a finger drags from the screen's centre by (dx, dy) pixels (FingerGestures)
+//   drag <path> > <path>  a finger drags a widget onto a piece of the 3D scene (NGUI, FingerGestures)
 // Options: --server starts the game server stand-in in-process on a free port (else GAME_SERVER_URL is
-// used); --state <dir> keeps PlayerPrefs and the persistent data there (default host/state).
+// used); --state <dir> keeps PlayerPrefs and the persistent data there (default host/state); --town
+// (with --server) starts a player past the tutorial, who signs in and lands in the town.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,12 +26,13 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			string state = System.IO.Path.Combine("host", "state");
-			bool server = false;
+			bool server = false, town = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--server") server = true;
+				else if (args[i] == "--town") town = true;
 				else if (args[i] == "--state" && i + 1 < args.Length) state = args[++i];
-				else { Console.Error.WriteLine("usage: Host [--server] [--state <dir>]"); return 2; }
+				else { Console.Error.WriteLine("usage: Host [--server [--town]] [--state <dir>]"); return 2; }
 			}
 			SetState(state);
 			GameServer.Server gameServer = server ? GameServer.Server.Start(0) : null;
@@ -35,6 +40,8 @@ namespace Host
 			{
 				CommandManager.serverUrl = gameServer.Url;
 				Console.WriteLine("server " + gameServer.Url);
+				if (town)
+					PastTutorial(gameServer);
 			}
 			try
 			{
@@ -61,6 +68,21 @@ namespace Host
 				Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", System.IO.Path.GetFullPath(System.IO.Path.Combine(dir, "PlayerPrefs.json")));
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")))
 				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Path.GetFullPath(System.IO.Path.Combine(dir, "persistent")));
+		}
+
+		// The server's player as the tutorial leaves him (named, the tutorial's buildings built, its PvP
+		// battle won) with campaign 5 open, back ten minutes later (his mines have gathered since); the
+		// device keeps his token and is out of the offline tutorial, so the start signs in and loads the town.
+		public static void PastTutorial(GameServer.Server gameServer)
+		{
+			gameServer.EndTutorial();
+			gameServer.State.name = "Player";
+			gameServer.State.metrics[models.user.MetricType.pvp_won].value = 1;
+			gameServer.State.progress.nextCampaignId = 5;
+			models.user.WalletModel wallet = gameServer.State.wallet;
+			wallet.goldTime = wallet.foodTime = wallet.woodTime = wallet.stoneTime = GameServer.Server.Now - 600000;
+			global::Server.token = gameServer.State.token;
+			OfflineTutorial.enabled = false;
 		}
 
 		// Registers the scenes and loads the first.
@@ -107,11 +129,71 @@ namespace Host
 					EngineLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 					Frame();
 					break;
+				case "touch":
+					go = FindPath(arg);
+					output.WriteLine(go == null ? "no object " + arg : Touch(go) ? "touched " + Path(go.transform) : "touch refused by " + Path(go.transform));
+					Frame();
+					break;
+				case "drag":
+					int onto = arg.IndexOf(" > ");
+					if (onto > 0)
+					{
+						GameObject from = FindPath(arg.Substring(0, onto)), to = FindPath(arg.Substring(onto + 3));
+						output.WriteLine(from == null || to == null ? "no object " + arg : DragOnto(from, to) ? "dragged " + Path(from.transform) + " onto " + Path(to.transform) : "drag refused by " + Path(from.transform));
+						Frame();
+						break;
+					}
+					string[] by = arg.Split(' ');
+					Drag(new Vector2(float.Parse(by[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(by[1], System.Globalization.CultureInfo.InvariantCulture)));
+					Frame();
+					break;
 				default:
-					output.WriteLine("unknown line: " + line + " (tap <path>, frames <N>, wait <seconds>, show, key <KeyCode>, quit)");
+					output.WriteLine("unknown line: " + line + " (tap <path>, touch <path>, drag <dx> <dy>, drag <path> > <path>, frames <N>, wait <seconds>, show, key <KeyCode>, quit)");
 					break;
 			}
 			return true;
+		}
+
+		// A finger on the screen where the main camera sees the object (a piece of the 3D scene): down, up
+		// and a tap, raised through the scene's FingerGestures recognizers.
+		public static bool Touch(GameObject go)
+		{
+			GesturesListeners gestures = GesturesListeners.thisStatic;
+			Camera camera = Camera.main;
+			if (gestures == null || camera == null) return false;
+			Vector3 at = camera.WorldToScreenPoint(go.transform.position);
+			return at.z > 0 && gestures.fingerDownDetector.Raise(at) && gestures.fingerUpDetector.Raise(at, delta) && gestures.tapRecognizer.Raise(at);
+		}
+
+		// A finger dragged across the screen from its centre by (dx, dy) pixels (FingerGestures' drag).
+		public static bool Drag(Vector2 by)
+		{
+			GesturesListeners gestures = GesturesListeners.thisStatic;
+			if (gestures == null) return false;
+			Vector2 from = new Vector2(Screen.width / 2, Screen.height / 2);
+			DragRecognizer drag = gestures.dragRecognizer;
+			return drag.Raise(ContinuousGesturePhase.Started, from, Vector2.zero) && drag.Raise(ContinuousGesturePhase.Updated, from + by, by) && drag.Raise(ContinuousGesturePhase.Ended, from + by, Vector2.zero);
+		}
+
+		// A finger pressed on a widget (NGUI's press and drag start) and dragged onto a piece of the 3D
+		// scene: FingerGestures' drag from the widget to where the main camera sees the object, then the
+		// release. Refused, as a tap is, on a disabled button.
+		public static bool DragOnto(GameObject from, GameObject to)
+		{
+			GesturesListeners gestures = GesturesListeners.thisStatic;
+			UICamera ui = UnityEngine.Object.FindObjectOfType<UICamera>();
+			UIButton button = from.GetComponent<UIButton>();
+			if (gestures == null || ui == null || Camera.main == null || !from.activeInHierarchy || button != null && !button.isEnabled) return false;
+			Vector2 start = ui.cachedCamera.WorldToScreenPoint(from.transform.position);
+			Vector2 end = Camera.main.WorldToScreenPoint(to.transform.position);
+			UICamera.lastTouchPosition = start;
+			UICamera.Notify(from, "OnPress", true);
+			UICamera.Notify(from, "OnDragStart", null);
+			DragRecognizer drag = gestures.dragRecognizer;
+			bool dragged = drag.Raise(ContinuousGesturePhase.Started, start, Vector2.zero) && drag.Raise(ContinuousGesturePhase.Updated, end, end - start) && drag.Raise(ContinuousGesturePhase.Ended, end, Vector2.zero);
+			UICamera.Notify(from, "OnDragEnd", null);
+			UICamera.Notify(from, "OnPress", false);
+			return dragged;
 		}
 
 		// The active object at "Root/child/child", or else the active object whose path ends so.

@@ -144,6 +144,7 @@ namespace Host
 					collect[id - 2] = With<UITownMapBuildingStructureResource>(building);
 					collect[id - 2].type = (ResourceType)(id - 2);
 					With<UITownMapResourceIcon>(collect[id - 2].resourceCollectBadge).gameObject.SetActive(false);
+					Child<UISprite>(collect[id - 2].resourceLabelPrefab, "Icon");
 				}
 			}
 			PlayerTownStructure town = Root<PlayerTownStructure>("HUD panel");
@@ -161,6 +162,7 @@ namespace Host
 			Root<AvailableUpgradesChecker>("Available upgrades checker");
 			Root<InboxChecker>("Inbox checker");
 			Root<NewPVPSeasonChecker>("New PvP season checker");
+			Menus.Windows(town);
 			FillAll();
 			Name(town.buildingInfo, "Building info window");
 			Name(town.townSquareWindow, "Town Square Window");
@@ -170,14 +172,176 @@ namespace Host
 			Name(town.garrisonTowers, "Garrison towers window");
 			Name(town.garrisonUnits, "Garrison units window");
 			Name(town.pvpEnemyWindow, "PVP Enemy window");
+			TownWindows(town);
+			CampaignWindows(town);
 			Child<UITownAttackButton>(hud, "Attack button");
 			Child<DefenseContructor.DefenseLoadEditorFromTown>(hud, "Defense button");
+			// The shield's button offers a day's shield, one crystal an hour (ShowMeHow_BuyShield buys it).
+			Name(town.shieldStructure, "Shield");
+			town.showMeHow.buyShield.duration = 24;
+			EventDelegate.Add(town.shieldStructure.button.onClick, () => town.showMeHow.SetBuyShield(24));
 			Child<UITownTopPlayersButton>(hud, "Top players button");
 			Child<ShowCrystalShopWindow>(hud, "Shop button");
 			Child<ToggleMusicOnTap>(hud, "Music button");
 			Child<ToggleSoundOnTap>(hud, "Sound button");
+			TutorialAnchors(town, buildings.transform);
+			Menus.Settings(town);
 			CommonWiring();
 			Tooltips(Find<TooltipSystem>());
+		}
+
+		// The town's objects at the paths and names the tutorial's steps point at: the HUD's corners,
+		// the building menu's grid entries, the town square on the map and the windows' inner parts.
+		static void TutorialAnchors(PlayerTownStructure town, Transform buildings)
+		{
+			Transform right = Child<Transform>(town, "HUD bottom right");
+			Transform left = Child<Transform>(town, "HUD bottom left");
+			Move(town.transform.Find("Attack button"), right, "Attack button");
+			Move(town.transform.Find("Top players button"), right, "Top players button");
+			Move(town.availableUpgradesButton, right, "Available upgrades button");
+			Move(town.transform.Find("Defense button"), left, "Defense button");
+			Move(town.achievementButton, left, "Achievements button");
+			Move(town.defenseLogButton, left, "Defense Log button");
+			UITownBuildingMenu menu = town.buildingMenu;
+			Name(menu, "HUD bottom central");
+			Name(menu.buttonsGrid, "Grid");
+			Component[] entries = { menu.upgradeButton, menu.finishUpgradeButton, menu.trainButton, menu.collectButton };
+			for (int i = 0; i < entries.Length; i++)
+				Move(entries[i], Child<Transform>(menu.buttonsGrid, "Entry " + (i + 1)), entries[i].name);
+			Name(menu.upgradeButton, "Upgrade button");
+			Name(menu.finishUpgradeButton, "Finish upgrade button");
+			// Hidden until a building is selected (SelectBuilding shows both).
+			menu.buttonsGrid.gameObject.SetActive(false);
+			menu.gameObject.SetActive(false);
+			Move(town.townSquare, buildings, "Town Square");
+			With<BoxCollider>(town.townSquare);
+			UITownSquareWindow square = town.townSquareWindow;
+			Move(square.unitGrid, Child<Transform>(square, "Units collection"), "Grid");
+			Move(square.trainingObject.transform, square.transform, "Training object");
+			Move(square.speedUpButton, Child<Transform>(square.trainingObject.transform, "Finish"), "Finish button");
+			Move(town.buildingInfo.upgradeButton, Child<Transform>(Child<Transform>(town.buildingInfo, "Info area"), "Upgrade"), "Upgrade button");
+			Move(town.siegeButton, Child<Transform>(town.mapChooserWindow, "PVP Panel"), "PVP button");
+			TownQuests quests = Find<TownQuests>();
+			Move(quests, Child<Transform>(town, "HUD top left"), "Quests");
+			Name(quests.pve, "1 PvE Quest");
+			Name(quests.pvp, "2 PvP Quest");
+			TownQuestSpellTower spellTower = quests.spelltower;
+			Name(spellTower, "0 Spell Tower Quest");
+			Transform questPanel = Child<Transform>(spellTower, "Spell Tower Quest panel");
+			Move(spellTower.condition_message, questPanel, "1 Condition message");
+			Name(spellTower.condition_message.show_button, "Show button");
+			Move(spellTower.collect_message, questPanel, "2 Collect message");
+			Name(spellTower.collect_message.collect_button, "Collect button");
+			// The info window's unit grids, which the unit buildings' steps open: a panel, and the
+			// first unit item that the grid copies for more.
+			var infoEntries = new List<UITownBuildingInfoWindowEntry>(town.buildingInfo.entries) { town.buildingInfo.unitsEntry, town.buildingInfo.towersEntry, town.buildingInfo.spellsEntry };
+			foreach (UITownBuildingInfoWindowEntry entry in infoEntries)
+			{
+				With<UIPanel>(entry.unitsGrid);
+				if (entry.unitsInGrid.Length == 0)
+					entry.unitsInGrid = new[] { Child<UITownBuildingInfoWindowEntry>(entry.unitsGrid, "Unit 0") };
+			}
+		}
+
+		static void Move(Component c, Transform parent, string name)
+		{
+			c.transform.SetParent(parent, false);
+			c.gameObject.name = name;
+		}
+
+		// The town's windows as the code reads them: the windows panel's UIPanel, the info camera's
+		// texture, an info window entry for each building id, the building menu's window buttons on
+		// their windows, the prefabs the windows copy (kept hidden), the garrison's squads with their
+		// slots, a tower slot's build and destroy sounds, three backs per queue slot, the resource
+		// counters' buttons and the panel raising them, the mentor's art, two level marks per stat bar.
+		static void TownWindows(PlayerTownStructure town)
+		{
+			With<UIPanel>(Find<WindowsPanel>());
+			town.buildingInfoCamera.targetTexture = new RenderTexture(256, 256, 24);
+			for (int id = 1; id <= 14; id++)
+				town.buildingInfo.entries.Add(Child<UITownBuildingInfoWindowEntry>(town.buildingInfo, "Entry " + id));
+			UITownBuildingMenu menu = town.buildingMenu;
+			menu.spellsButton.window = town.spellTowerWindow.GetComponent<Window>();
+			menu.garrisonTowersButton.window = town.garrisonTowers.GetComponent<Window>();
+			menu.garrisonUnitsButton.window = town.garrisonUnits.GetComponent<Window>();
+			town.spellTowerWindow.shopEntryPrefab.gameObject.SetActive(false);
+			With<CastleUpgradeFinishWindowBuilding>(town.castleUpgradeFinishWindow.buildingPrefab);
+			Name(town.castleUpgradeFinishWindow, "Castle upgrade finish window");
+			Name(town.spellInfo, "Spell info window");
+			Name(town.squadUpgrade, "Squad upgrade window");
+			for (int i = 1; i <= 3; i++)
+			{
+				GarrisonSquad squad = Child<GarrisonSquad>(town.garrisonUnits.squadGrid, "Squad " + i);
+				for (int j = 1; j <= 4; j++)
+				{
+					Child<GarrisonSquadUnit>(squad.unitGrid, "Unit " + j);
+					With<UISprite>(Child<GarrisonUnitsShopUnit>(squad.disabledShopUnitGrid, "Unit " + j));
+				}
+				With<UISprite>(squad.unitShop.unitPrefab);
+			}
+			foreach (UITownGarrisonTowerPlayer tower in town.garrisonTowers.towerArrayPlayer)
+			{
+				tower.gameObject.AddComponent<UIPlaySoundDW>();
+				tower.gameObject.AddComponent<UIPlaySoundDW>().trigger = UIPlaySoundDW.Trigger.Custom;
+			}
+			foreach (UITownSquareWindowQueueUnit slot in town.townSquareWindow.queue)
+				slot.backs = new[] { slot.backs[0], Child<UISprite>(slot, "backs 2"), Child<UISprite>(slot, "backs 3") };
+			foreach (Component counter in new Component[] { town.gold, town.iron, town.wood, town.stone, town.crystals })
+				Child<UIButton>(counter, "Button");
+			town.resourcesPanel = Child<UIPanel>(town, "Resources panel");
+			ShowMeHow how = town.showMeHow;
+			With<UILocalize>(how.mentorName);
+			how.mentor.atlas = Prefab<UIAtlas>("Mentors");
+			foreach (string name in new[] { "mentor_telaydah", "mentor_adriana" })
+				how.mentor.atlas.spriteList.Add(new UISpriteData { name = name, width = 512, height = 512 });
+			UITownUnitInfoWindow unit = town.unitInfo;
+			Name(unit, "Unit info window");
+			// The code adds the finish animation itself; one found there means the finish is running.
+			UnityEngine.Object.DestroyImmediate(unit.upgradeProgressSlider.GetComponent<LerpSliderAnimation>());
+			foreach (UITownProgressBar bar in new[] { unit.healthProgressBar, unit.damageProgressBar, unit.speedProgressBar })
+			{
+				With<TweenColor>(bar.foregroundSprite);
+				bar.levelLabels = new[] { bar.levelLabels[0], Child<UILabel>(bar, "levelLabels 2") };
+			}
+		}
+
+		// The campaign, defence log, enemy preview and top players windows as the code fills them: as many
+		// slots as it indexes, the parts it takes with GetComponent, the quests' messages hidden.
+		static void CampaignWindows(PlayerTownStructure town)
+		{
+			QuestInfoEnemyGrid enemies = town.mapChooserWindow.GetComponent<AdventureMap>().questInfoWindow.gridEnemy;
+			enemies.enemySlots = Slots(enemies.enemySlots, enemies, "enemySlots", 6);
+			UITownDefenseLogWindowEntry entry = town.defenseLogWindow.entryDefensePrefab;
+			entry.enemyUnits = Slots(entry.enemyUnits, entry, "enemyUnits", 3);
+			entry.enemySpells = Slots(entry.enemySpells, entry, "enemySpells", 4);
+			entry.stars = Slots(entry.stars, entry, "stars", 3);
+			With<UISprite>(entry);
+			With<UIPanel>(town.defenseLogWindow.entryScrollView);
+			With<UIRoot>(Find<UICamera>().transform.parent);
+			With<PVPEnemyUnit>(town.pvpEnemyWindow.enemyUnitPrefab);
+			With<UIPanel>(town.pvpEnemyWindow.enemyUnitGrid);
+			TopPlayers(town.topPlayers);
+			TownQuests quests = Find<TownQuests>();
+			foreach (Component message in new Component[] { quests.pve.condition_message, quests.pve.collect_message, quests.pvp.condition_message, quests.pvp.collect_message })
+				message.gameObject.SetActive(false);
+		}
+
+		// The top players' window (town and battle): its entry a hidden template in a grid of a scroll view.
+		static void TopPlayers(Leaderboards_Window top)
+		{
+			UIScrollView list = Child<UIScrollView>(top, "Scroll view");
+			With<UIPanel>(list);
+			top.entryPrefab = Child<UITownTopPlayersWindowEntry>(Child<UIGrid>(list, "Grid"), "Entry");
+			With<UISprite>(top.entryPrefab).gameObject.SetActive(false);
+			With<UIPanel>(top.Loader);
+		}
+
+		static T[] Slots<T>(T[] slots, Component parent, string name, int n) where T : Component
+		{
+			var all = new List<T>(slots);
+			while (all.Count < n)
+				all.Add(Child<T>(parent, name + " " + (all.Count + 1)));
+			return all.ToArray();
 		}
 
 		// A battle: PvP, the Elf tutorial or a campaign level.
@@ -200,6 +364,10 @@ namespace Host
 			EnvironmentSettings environment = Root<EnvironmentSettings>("Environment");
 			environment.enemyGates = Child<Animator>(environment, "Enemy gates").gameObject;
 			Child<ProjectSettingsLibraryLightmaps>(environment, "Lightmaps");
+			// The ground the spells are cast on: its top at height 0, under the whole grid.
+			BoxCollider ground = Root<BoxCollider>("Ground");
+			ground.center = new Vector3(83, -0.5f, 6);
+			ground.size = new Vector3(200, 1, 40);
 			UIBattlePlayer player = Root<UIBattlePlayer>("Battle UI");
 			player.spells = new GameObject[5];
 			player.hudPanel = Child<Transform>(player, "HUD panel").gameObject;
@@ -208,15 +376,26 @@ namespace Host
 			Root<PVPEnemy>("PvP enemy").battlePauseButton = pause;
 			UIBattlePauseWindow pauseWindow = With<UIBattlePauseWindow>(pause.pauseWindow);
 			With<UIBattleLoadSceneOnTap>(pauseWindow.retreatButton);
+			// The pause windows stop the game while they are open.
+			With<PauseOnEnableRestoreOnDisable>(pause.pauseWindow);
+			With<PauseOnEnableRestoreOnDisable>(pause.pauseTutorialWindow);
 			WindowsPanel panel = Find<WindowsPanel>();
 			EventDelegate.Add(pauseWindow.continueButton.onClick, () => panel.Close());
 			Root<UIBattleStartTimer>("Start timer");
 			Root<UIBattleTimer>("Battle timer");
+			Root<ReplayBlocker>("Replay blocker");
+			var economics = Root<UI.Battle.UIBattleEconomicsShower>("Economics");
 			TooltipSystem tooltips = Root<TooltipSystem>("Tooltips");
+			// The battle's own tooltips (in the defence scene the editor has another set).
+			player.tooltipSystem = tooltips;
 			if (under == null)
 				Root<CuteTowers>("Cute towers");
 			FillAll();
 			CommonWiring();
+			// The morale bar's blink the first battle's tutorial widens, and the UI's root the spell
+			// hint's hand measures with.
+			With<UISprite>(economics.blinkAnimationTween);
+			With<UIRoot>(player);
 			player.battlePanel.name = "Battle panel";
 			With<ScaleIfPhone>(player.battlePanel);
 			for (int i = 0; i < player.battleUnits.Length; i++)
@@ -230,11 +409,33 @@ namespace Host
 				With<UIBattleSpell>(spell);
 			}
 			player.freeSpell.transform.SetParent(player.battlePanel.transform, false);
+			player.freeSpell.name = "Free Spell"; // as the tutorial's spell step names it
 			With<UIBattleFreeSpell>(player.freeSpell);
 			player.timeScaleButton.transform.SetParent(player.hudPanel.transform, false);
 			With<UIBattleTimeScaleSwitch>(player.timeScaleButton);
 			With<AudioSource>(player.uiBattleStarsProgress.starAnimation.starPrefab);
 			With<CloseBattleResultWindow>(player.resultWindow.townButton);
+			// The PvP result's rating icons (a panel with particles each) fly between the HUD's ratings.
+			UIBattleHUDRatingAnimation rating = player.resultWindow.hudRatingAnimation;
+			Child<ParticleSystem>(With<UIPanel>(rating.ratingPrefab), "Particles");
+			rating.playerRatingLabel = player.playerRatingLabel;
+			rating.enemyRatingLabel = player.enemyRatingLabel;
+			// The result's three stars; a replay's result offers the next one.
+			UIBattleResultWindowVariant result = player.resultWindow.resultWindowVariant;
+			result.stars = new[] { result.stars[0], Child<UISprite>(result, "stars 2"), Child<UISprite>(result, "stars 3") };
+			foreach (GameObject next in result.replayButtons)
+				With<NextReplayButton>(next);
+			// Choose mode: the next enemy button's price label, the minimap in a panel PVPEnemy hides.
+			PVPEnemy pvp = Find<PVPEnemy>();
+			Child<UILabel>(pvp.uiBattleNextEnemy, "Price label");
+			pvp.uiBattleMinimap.transform.SetParent(Child<Transform>(pvp, "Minimap panel"), false);
+			TopPlayers(player.topPlayers);
+			// The fader pauses the game while shown: hidden until PvP's opponent changes show it.
+			pvp.uiBattleFader.gameObject.SetActive(false);
+			// Choose mode's way back to town without attacking.
+			With<UIBattleLoadSceneOnTap>(pvp.uiBattleBack2Town);
+			// Shown by the flight over the field only.
+			player.skipFlyingCameraButton.gameObject.SetActive(false);
 			if (under == null)
 				player.resultWindow.transform.SetParent(Find<WindowsPanel>().transform, false);
 			Tooltips(tooltips);
@@ -252,7 +453,14 @@ namespace Host
 			string[] editorEntities = { Asset("Defense editor/Editor", () => editor = EditorParts()) };
 			string[] battleEntities =
 			{
-				Asset("Defense editor/Battle", () => battle = BattleParts()),
+				Asset("Defense editor/Battle", () =>
+				{
+					battle = BattleParts();
+					// The test battle's corner button back to the editor.
+					UISprite back = Find<UIBattlePlayer>().bottomRightDefenseConstructorSprite;
+					With<DefenseContructor.DefenseTry>(back);
+					With<BoxCollider>(back);
+				}),
 				Resource("Defense editor/Cute towers", Prefab<CuteTowers>("Cute towers")),
 				Resource("Defense editor/Flying camera", Prefab<MockFlyingCamera>("Flying camera"))
 			};
@@ -271,21 +479,81 @@ namespace Host
 		// The editor's objects: DefenseEditor on the DefenseGrid, the camera, the HUD and the waves.
 		static TooltipSystem EditorParts()
 		{
-			Camera camera = Root<Camera>("Defense camera");
-			camera.tag = "MainCamera";
-			Add<DefenseContructor.DefenseCamera>(camera);
 			DefenseContructor.DefenseGrid grid = Root<DefenseContructor.DefenseGrid>("Grid");
 			Add<DefenseContructor.DefenseEditor>(grid);
 			Add<DefenseContructor.DefenseGridBlocker>(grid);
+			// After the grid: when the tree is switched off, the editor's OnDisable still finds it.
+			Camera camera = Root<Camera>("Defense camera");
+			camera.tag = "MainCamera";
+			Add<DefenseContructor.DefenseCamera>(camera);
 			Root<DefenseContructor.DefenseCommands>("Commands");
-			Root<DefenseContructor.DefenseWaves>("Waves");
+			DefenseContructor.DefenseWaves waves = Root<DefenseContructor.DefenseWaves>("Waves");
 			DefenseConstructorHUD hud = Root<DefenseConstructorHUD>("HUD");
 			TooltipSystem tooltips = Root<TooltipSystem>("Tooltips");
 			FillAll();
 			With<DefenseContructor.DefenseTry>(hud.buttonTryDefense);
 			With<DefenseBack2Town>(hud.buttonTown);
+			DefenseWiring(camera, grid, waves, hud);
+			DefenseTutorialAnchors(hud);
 			Tooltips(tooltips);
 			return tooltips;
+		}
+
+		// The editor's layout: the camera over the grid (from its left end to the waves past its right
+		// end), the grid's and the waves' colliders the taps hit, the palette's towers (the player's top
+		// three), barrier, sell and repair buttons, the squad slots (warriors, archers, mages) in the
+		// waves menu, and the destroy button that DefenseNode shows over a selected piece.
+		static void DefenseWiring(Camera camera, DefenseContructor.DefenseGrid grid, DefenseContructor.DefenseWaves waves, DefenseConstructorHUD hud)
+		{
+			DefenseContructor.DefenseCamera flying = camera.GetComponent<DefenseContructor.DefenseCamera>();
+			flying.bottomPosition = new Vector3(30, 20, -14);
+			flying.topPosition = new Vector3(160, 40, -12);
+			camera.transform.position = new Vector3(60, 20, -14);
+			BoxCollider field = grid.GetComponent<BoxCollider>();
+			field.center = new Vector3(82, 0, 6);
+			field.size = new Vector3(170, 0.2f, 16);
+			waves.transform.position = new Vector3(160, 0, 6);
+			With<BoxCollider>(waves.node_prefab).size = new Vector3(5, 0.2f, 5);
+			DefenseContructor.DefenseNodeSetContent[] towers = { hud.buttonTrasher, hud.buttonElectro, hud.buttonMortar };
+			for (int i = 0; i < towers.Length; i++)
+			{
+				towers[i].object_type = models.user.defense.DefenseModel.NodeType.tower;
+				towers[i].towerIndex = i;
+			}
+			hud.buttonBarrier.object_type = models.user.defense.DefenseModel.NodeType.barrier;
+			hud.buttonBarrier.object_id = 1;
+			Child<DefenseContructor.DefenseNodeRemoveContent>(hud.constructorMenu.transform, "Sell button");
+			Child<DefenseContructor.DefenseNodeRepairContent>(hud.constructorMenu.transform, "Repair button");
+			int[] squads = { 1, 4, 7 };
+			for (int i = 0; i < squads.Length; i++)
+				Child<DefenseContructor.DefenseSquadSlotSetContent>(hud.wavesMenu.transform, "Squad button " + (i + 1)).object_id = squads[i];
+			Child<UIButton>(hud.crystal, "Button");
+			hud.showMeHow.mentor.atlas = Prefab<UIAtlas>("Mentors");
+			foreach (string name in new[] { "mentor_telaydah", "mentor_adriana" })
+				hud.showMeHow.mentor.atlas.spriteList.Add(new UISpriteData { name = name, width = 512, height = 512 });
+			UIButton destroy = Prefab<UIButton>("Destroy tower button");
+			destroy.GetComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+			EngineLoop.AddResource("Sprites/Destroy tower button", destroy.gameObject);
+		}
+
+		// The editor's objects at the paths the defence tutorial points at: the entity named
+		// "Interface", the HUD as its "Interface camera/Head up" with the palette, the squads and the
+		// corner buttons in their panels.
+		static void DefenseTutorialAnchors(DefenseConstructorHUD hud)
+		{
+			under.name = "Interface";
+			Move(hud, Child<Transform>(under, "Interface camera"), "Head up");
+			Transform palette = Child<Transform>(Child<Transform>(hud, "Defense inventory menu"), "Panel");
+			Move(hud.buttonTrasher, palette, "1 Tower 1 button");
+			Move(hud.buttonElectro, palette, "2 Tower 2 button");
+			Move(hud.buttonMortar, palette, "3 Tower 3 button");
+			Move(hud.buttonBarrier, palette, "4 Barrier button");
+			Transform squads = Child<Transform>(hud.wavesMenu.transform, "Panel");
+			for (int i = 1; i <= 3; i++)
+				Move(hud.wavesMenu.transform.Find("Squad button " + i), squads, i + " Unit " + i + " button");
+			Name(hud.wavesMenu.transform, "Defense waves menu");
+			Move(hud.buttonTryDefense, Child<Transform>(hud, "Bottom Right panel"), "Siege button");
+			Move(hud.buttonTown, Child<Transform>(hud, "Bottom Left panel"), "Back to town button");
 		}
 
 		// An entity's prefab at a Resources path; stored inactive, as InitBattle/InitDefense activate
@@ -307,7 +575,8 @@ namespace Host
 			return Resource(path, asset.transform);
 		}
 
-		// The tutorial's tooltip: panels, and the mentors' sprites in an atlas (blank art of their size).
+		// The tutorial's tooltip: panels, the mentors' sprites in an atlas (blank art of their size), and
+		// the overlay's material that the miss-click hint cuts its hole in.
 		static void Tooltips(TooltipSystem system)
 		{
 			Tooltip tooltip = system.tooltip;
@@ -316,6 +585,7 @@ namespace Host
 			foreach (string name in new[] { "mentor_telaydah", "mentor_adriana" })
 				atlas.spriteList.Add(new UISpriteData { name = name, width = 512, height = 512 });
 			tooltip.mentorSprite.atlas = atlas;
+			tooltip.overlayTexture.material = (Material)Activator.CreateInstance(typeof(Material), true);
 			tooltip.overlayTexture.gameObject.SetActive(false);
 			With<ScaleIfPhone>(system);
 			tooltip.gameObject.SetActive(false);

@@ -66,7 +66,7 @@ public abstract class CommandBase<T> where T : ResultBase
 	{
 		CommandManager.Started(this);
 
-		RestClient.SuccessCallback<T> onResult = result => Apply(result, successCallback);
+		RestClient.SuccessCallback<T> onResult = result => Apply(result, successCallback, errorCallback);
 		RestClient.ErrorCallback onError = error => Fail(error, successCallback, errorCallback);
 
 		if (OfflineTutorial.IsOfflineCommand(this))
@@ -88,15 +88,18 @@ public abstract class CommandBase<T> where T : ResultBase
 
 	/// <summary>
 	/// The server time and the updated metrics of a game reply are taken before OnSuccess, so it
-	/// sees both.
+	/// sees both. A command the offline tutorial does not answer gets no result: it goes to the
+	/// caller's error callback, if any, as a reply that never came.
 	/// </summary>
-	private void Apply(T result, SuccessCallback successCallback)
+	private void Apply(T result, SuccessCallback successCallback, ErrorCallback errorCallback)
 	{
 		CommandManager.Finished(this);
 
 		if (result == null)
 		{
 			Debug.LogWarning(this + " got no result");
+			if (errorCallback != null)
+				errorCallback(new RestError() { code = -1, message = this + " got no result" });
 			return;
 		}
 

@@ -6,7 +6,8 @@ using UnityEngine;
 /// Three kinds: a number counting from one value to another (with its slider), a town progress
 /// bar moving its slider and mid sprite, and an upgrade timer running down to zero. It runs in
 /// real time. StopAnimation jumps to the end values without calling back; a stopped or ended
-/// component may be started again in the same frame, else it removes itself on its next Update.
+/// component removes itself at the end of the frame, even on an object switched off meanwhile
+/// (callers take a component on the object for an animation still running).
 /// </summary>
 public class LerpSliderAnimation : MonoBehaviour
 {
@@ -148,6 +149,7 @@ public class LerpSliderAnimation : MonoBehaviour
 	private void End()
 	{
 		running = false;
+		Destroy(this);
 		if (colorize)
 		{
 			label.color = labelColor;

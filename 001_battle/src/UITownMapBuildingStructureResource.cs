@@ -60,8 +60,9 @@ public class UITownMapBuildingStructureResource : MonoBehaviour
 
 			var seconds = unixTimestamp - time;
 
-			// One unit per oncePer * 10 seconds, clamped to 0..max. For example, oncePer 6 and 600
-			// s give 10. A start time in the future gives 0.
+			// Server.Now is in milliseconds: one unit per oncePer * 10 ms, the 360000 / oncePer an
+			// hour the building info window shows, clamped to 0..max. For example, oncePer 360 and
+			// an hour give 1000. A start time in the future gives 0.
 			return Math.Max(0, Math.Min(_maximumValue, (int) (seconds / (oncePer * 10))));
 		}
 	}

@@ -36,7 +36,7 @@ public class UnitsSetCommand : CommandBase<UnitsSetResult>
 		// Example: Count 1, waveId 3 adds two waves, then sets index 2.
 		while (um.defense2.waves.Count < result.waveId)
 		{
-			um.defense2.waves.Add(new Wave());
+			um.defense2.waves.Add(new Wave { moraleGrade = 1 });
 		}
 		um.defense2.waves[result.waveId - 1].units = result.units;
 

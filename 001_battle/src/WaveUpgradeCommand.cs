@@ -1,7 +1,7 @@
 using System;
 using models.user;
 /// <summary>
-/// Starts a wave upgrade; only the wallet is updated from the reply.
+/// Upgrades a wave's morale; the wallet and the wave are updated from the reply.
 /// </summary>
 public class WaveUpgradeCommand : CommandBase<WaveUpgradeResult>
 {
@@ -18,6 +18,7 @@ public class WaveUpgradeCommand : CommandBase<WaveUpgradeResult>
 		Server.UpdateContent(result.contentVersion);
 		UserModel um = UserModel.Instance;
 		um.wallet = result.wallet;
+		um.defense2.waves[result.waveId - 1] = result.wave;
 		callback();
 	}
 	protected override string GetPath()

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// What every window of the windows panel shares: the fade behind them, the header, and the back
 /// and close buttons. It is shown while a window is open; when it is deactivated (also by its
-/// UtilityDeactivateDelayed at the end of the closing) the panel finishes closing its windows.
+/// UtilityDeactivateDelayed at the end of the closing) the panel finishes closing its windows; hiding
+/// the whole interface (the support overlay turns the UI camera off) leaves them open.
 /// </summary>
 public class WindowsSharedGroup : MonoBehaviour
 {
@@ -24,7 +25,7 @@ public class WindowsSharedGroup : MonoBehaviour
 
 	void OnDisable()
 	{
-		if (panel != null)
+		if (panel != null && !gameObject.activeSelf)
 		{
 			panel.FinishClose();
 		}

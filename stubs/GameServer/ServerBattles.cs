@@ -214,7 +214,7 @@ namespace GameServer
 			BattleModel battle = ChooseEnemy(Math.Max(0, Array.IndexOf(bots, log.enemyName)));
 			if (log.enemyName != null)
 				battle.enemyName = log.enemyName;
-			return new BattleRevengeResult { battle = Keep(battle), isActive = false, defenseDate = 0 };
+			return new BattleRevengeResult { battle = Keep(battle), isActive = false, defenseDate = null };
 		}
 		#endregion
 
@@ -362,7 +362,7 @@ namespace GameServer
 				State.attackLog.Insert(0, new DefenseLogModel
 				{
 					_id = battle._id, battleId = battle._id, date = Now, enemyName = battle.enemyName,
-					enemyLevel = battle.enemyLevel ?? 1, enemyRating = battle.enemyRating ?? 0, enemyUnits = battle.enemyUnits,
+					enemyLevel = battle.enemyLevel ?? 1, enemyRating = battle.enemyRating ?? 0, enemyUnits = battle.enemyUnits, enemySpells = new List<SpellSlotModel>(),
 					starsCount = stars, winnerTeam = win ? 0 : 1, damagePercent = actions.damagePercent ?? 0,
 					gold = gold, wood = wood, stone = stone, rating = gotRating, contentVersion = ContentVersion,
 				});

@@ -23,7 +23,7 @@ namespace GameServer
 		{
 			On("GET", "/defense/log", DefenseLog);
 			On("GET", "/attack/log", (m, b) => new AttackLogResult { attackLog = State.attackLog });
-			On("GET", "/leaderboard", (m, b) => new LeaderboardResult { topPlayers = Top(), players = Top() });
+			On("GET", "/leaderboard", Leaderboard);
 			On("GET", "/league", (m, b) => new LeagueResult { topPlayers = Top(), bottomPlayers = new List<TopPlayersModel>() });
 			On("GET", "/tournament", (m, b) => new TournamentResult { players = Top(), league = League(State.rating) });
 			On("GET", "/season", Season);
@@ -69,9 +69,19 @@ namespace GameServer
 		}
 
 		/// <summary>
+		/// The first three by rating; below them, the player with the one just above.
+		/// </summary>
+		object Leaderboard(Match m, string body)
+		{
+			List<TopPlayersModel> players = Top();
+			int me = players.FindIndex(x => x.name == State.name);
+			return new LeaderboardResult { topPlayers = players.Take(3).ToList(), players = me < 3 ? new List<TopPlayersModel>() : players.GetRange(me - 1, 2) };
+		}
+
+		/// <summary>
 		/// Once the season's end time has passed: the league's reward for the player's place (the
 		/// first three places, then the third's), half the rating kept, a new week-long season.
-		/// Before that it only tells the place.
+		/// Before that it only tells the place (counted from 0, as the season window reads it).
 		/// </summary>
 		object Season(Match m, string body)
 		{
@@ -92,7 +102,7 @@ namespace GameServer
 			}
 			return new SeasonEndResult
 			{
-				position = position, crystal = crystal, league = league, prevLeague = prevLeague, crystalTotal = State.wallet.crystal,
+				position = position - 1, crystal = crystal, league = league, prevLeague = prevLeague, crystalTotal = State.wallet.crystal,
 				seasonEndTime = State.seasonEndTime, rating = State.rating, seasonRewards = State.seasonRewards,
 			};
 		}
@@ -276,7 +286,7 @@ namespace GameServer
 			return new NameResult { name = name, seasonEndTime = State.seasonEndTime };
 		}
 
-		void EndTutorial()
+		public void EndTutorial()
 		{
 			State.tutorialFinished = true;
 			foreach (int id in tutorialBuildings)

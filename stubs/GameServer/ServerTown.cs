@@ -619,8 +619,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Sets a wave's units (one unit on all places, or the posted list; 0 leaves a place
-		/// empty): a wave the garrison's grade allows, unlocked units. New waves start at morale
+		/// Sets a wave's units (one unit on all places, or the posted list slot by slot, the places
+		/// after it empty): a wave the garrison's grade allows, unlocked units. New waves start at morale
 		/// grade 1.
 		/// </summary>
 		object WaveSet(int waveId, List<int> ids, int unitId)
@@ -628,9 +628,9 @@ namespace GameServer
 			Grade garrison = GradeOf(11);
 			if (waveId < 1 || garrison == null || waveId > (garrison.wavesCount ?? 0))
 				throw new Refusal(500);
-			int[] units = new int[3];
+			int[] units = new int[Math.Max(3, ids == null ? 0 : ids.Count)];
 			for (int i = 0; i < units.Length; i++)
-				units[i] = ids == null ? unitId : ids.Count == 0 ? 0 : ids[Math.Min(i, ids.Count - 1)];
+				units[i] = ids == null ? unitId : i < ids.Count ? ids[i] : 0;
 			foreach (int id in units)
 				if (id != 0 && (UnitModelOf(id) == null || !IsUnlocked(id)))
 					throw new Refusal(401);

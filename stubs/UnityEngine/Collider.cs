@@ -1,11 +1,11 @@
-// Stand-in for the Unity engine's Collider (UnityEngine): no physics runs, so a ray never hits a collider.
+// Stand-in for the Unity engine's Collider (UnityEngine): no physics runs; only a box answers a ray (BoxCollider), others never are hit.
 namespace UnityEngine
 {
     public class Collider : Component
     {
         public bool enabled = true;
 
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
             return false;

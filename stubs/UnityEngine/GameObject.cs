@@ -49,22 +49,39 @@ namespace UnityEngine
             get
             {
                 if (!m_ActiveSelf || m_Destroying || m_Destroyed) return false;
+                if (s_Leaving.Contains(this)) return true;
                 Transform p = m_Transform.m_Parent;
                 return ReferenceEquals(p, null) ? !m_IsAsset : p.m_GameObject.activeInHierarchy;
             }
         }
 
+        // Switching a tree off walks it object by object, as Unity does: an object the walk has not
+        // reached yet still counts as active, so an OnDisable on the way still finds it.
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value) return;
+            var leaving = new List<GameObject>();
+            if (!value && s_DeferActivation == 0 && activeInHierarchy)
+                foreach (Transform child in m_Transform.m_Children) child.m_GameObject.Leaving(leaving);
             m_ActiveSelf = value;
-            RefreshTree();
+            try { RefreshTree(); }
+            finally { foreach (GameObject go in leaving) s_Leaving.Remove(go); }
+        }
+
+        static readonly HashSet<GameObject> s_Leaving = new HashSet<GameObject>();
+
+        void Leaving(List<GameObject> leaving)
+        {
+            if (!m_ActiveSelf || !s_Leaving.Add(this)) return;
+            leaving.Add(this);
+            foreach (Transform child in m_Transform.m_Children) child.m_GameObject.Leaving(leaving);
         }
 
         // Brings Awake/OnEnable/OnDisable of this object and its children up to date with their activity.
         internal void RefreshTree()
         {
             if (s_DeferActivation > 0) return;
+            s_Leaving.Remove(this);
             foreach (Component c in m_Components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;

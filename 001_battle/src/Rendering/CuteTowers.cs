@@ -727,6 +727,7 @@ namespace Rendering
 
 
 			collected = new SystemModificatorHealth2Target.Resources();
+			lostTroops.Clear();
 
 			// Repeated from Awake because the mode flags can change between Awake and Init.
 			if (isReplay)
