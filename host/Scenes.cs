@@ -85,6 +85,7 @@ namespace Host
 			loader.gameObjectsToEnable[0].transform.SetParent(loader.transform, false);
 			loader.progressBar = Child<UISlider>(loader.gameObjectsToEnable[0].transform, "Progress bar");
 			loader.progressLabel = Child<UILabel>(loader.gameObjectsToEnable[0].transform, "Progress label");
+			With<LabelDotsAnimation>(Child<UILabel>(loader.gameObjectsToEnable[0].transform, "Dots label"));
 			loader.gameObjectsToEnable[0].SetActive(first);
 			return loader;
 		}
@@ -175,7 +176,7 @@ namespace Host
 			TownWindows(town);
 			CampaignWindows(town);
 			Child<UITownAttackButton>(hud, "Attack button");
-			Child<DefenseContructor.DefenseLoadEditorFromTown>(hud, "Defense button");
+			Child<UITownDefenseButton>(hud, "Defense button");
 			// The shield's button offers a day's shield, one crystal an hour (ShowMeHow_BuyShield buys it).
 			Name(town.shieldStructure, "Shield");
 			town.showMeHow.buyShield.duration = 24;
@@ -455,6 +456,8 @@ namespace Host
 			{
 				Asset("Defense editor/Battle", () =>
 				{
+					// The defence's waves that CuteTowers lines up before PvP and test battles.
+					Root<BattleWaves>("Battle waves");
 					battle = BattleParts();
 					// The test battle's corner button back to the editor.
 					UISprite back = Find<UIBattlePlayer>().bottomRightDefenseConstructorSprite;
