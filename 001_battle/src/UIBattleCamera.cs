@@ -38,23 +38,6 @@ public class UIBattleCamera : MonoBehaviour
 	[System.NonSerialized]
 	public Transform cachedTransform;
 
-	/// <summary>
-	/// The older tutorial's name for target_lerp_speed.
-	/// </summary>
-	public float speedMultiplier
-	{
-		get { return target_lerp_speed; }
-		set { target_lerp_speed = value; }
-	}
-
-	/// <summary>
-	/// The older tutorial's names for the targets: the position, the pitch (about X) and the yaw
-	/// (about Y).
-	/// </summary>
-	public ref Vector3 desiredPosition { get { return ref target_position; } }
-	public ref Quaternion desiredRotationX { get { return ref target_rotation; } }
-	public ref Quaternion desiredRotationY { get { return ref target_rotation_y; } }
-
 	private Vector3 topRotation = new Vector3(65, 0, 0);
 	private Vector3 bottomRotation = new Vector3(45, 0, 0);
 

@@ -71,9 +71,4 @@ namespace DevToDev
         public const int Start = -1;
         public const int Finish = -2;
     }
-
-    public static class DevToDevTutorial
-    {
-        public const int TUTORIAL_COMPLETED = DevToDevTutorialState.Finish;
-    }
 }

@@ -42,7 +42,4 @@ public class FingerMotionDetector : FingerEventDetector<FingerMotionEvent>
 {
     public event FingerEventHandler OnFingerMove;
     public event FingerEventHandler OnFingerStationary;
-
-    public bool RaiseMove(Vector2 position, float elapsedTime) { return Fire(OnFingerMove, position, elapsedTime); }
-    public bool RaiseStationary(Vector2 position, float elapsedTime) { return Fire(OnFingerStationary, position, elapsedTime); }
 }

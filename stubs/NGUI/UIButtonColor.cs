@@ -14,22 +14,6 @@ public class UIButtonColor : UIWidgetContainer
     Color mDefaultColor = Color.white;
     bool mInitDone;
 
-    // The target widget's own colour, captured when the button first needs it.
-    public Color defaultColor
-    {
-        get
-        {
-            Init();
-            return mDefaultColor;
-        }
-        set
-        {
-            Init();
-            mDefaultColor = value;
-            if (mState == State.Normal) ApplyColor();
-        }
-    }
-
     public virtual bool isEnabled
     {
         get { return enabled; }
