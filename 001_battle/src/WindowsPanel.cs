@@ -72,8 +72,7 @@ public class WindowsPanel : MonoBehaviour
 		{
 			delayed.enabled = false;
 		}
-		window.gameObject.SetActive(true);
-		RefreshSharedGroup();
+		Show(window);
 	}
 
 	/// <summary>
@@ -89,8 +88,7 @@ public class WindowsPanel : MonoBehaviour
 		OpenWindow top = openWindows[openWindows.Count - 1];
 		openWindows.RemoveAt(openWindows.Count - 1);
 		top.window.gameObject.SetActive(false);
-		openWindows[openWindows.Count - 1].window.gameObject.SetActive(true);
-		RefreshSharedGroup();
+		Show(openWindows[openWindows.Count - 1].window);
 		if (top.onClose != null)
 		{
 			top.onClose();
@@ -162,6 +160,17 @@ public class WindowsPanel : MonoBehaviour
 		{
 			callback();
 		}
+	}
+
+	/// <summary>
+	/// The header is cleared before the window shows: its own OnEnable may write one, else its
+	/// header key does; a window with neither shows none.
+	/// </summary>
+	private void Show(Window window)
+	{
+		sharedGroup.headerLabel.text = "";
+		window.gameObject.SetActive(true);
+		RefreshSharedGroup();
 	}
 
 	private void RefreshSharedGroup()
