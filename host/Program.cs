@@ -215,7 +215,7 @@ namespace Host
 		}
 
 		// What the screen shows: the scene, the open windows, the tutorial's tooltip, the labels with text,
-		// the bars and the buttons.
+		// the bars and the buttons (those not faded out).
 		public static void Show(TextWriter output)
 		{
 			var lines = new StringBuilder();
@@ -229,12 +229,21 @@ namespace Host
 			foreach (Tooltip t in UnityEngine.Object.FindObjectsOfType<Tooltip>())
 				lines.AppendLine("tooltip " + Path(t.transform) + " [" + t.tooltipType + "]");
 			foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-				if (!string.IsNullOrEmpty(l.text)) lines.AppendLine("label " + Path(l.transform) + ": " + l.text);
+				if (!string.IsNullOrEmpty(l.text) && Seen(l.transform)) lines.AppendLine("label " + Path(l.transform) + ": " + l.text);
 			foreach (UIProgressBar b in UnityEngine.Object.FindObjectsOfType<UIProgressBar>())
-				lines.AppendLine("bar " + Path(b.transform) + ": " + Mathf.FloorToInt(b.value * 100) + "%");
+				if (Seen(b.transform)) lines.AppendLine("bar " + Path(b.transform) + ": " + Mathf.FloorToInt(b.value * 100) + "%");
 			foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
-				lines.AppendLine("button " + Path(b.transform) + (b.isEnabled ? "" : " (off)"));
+				if (Seen(b.transform)) lines.AppendLine("button " + Path(b.transform) + (b.isEnabled ? "" : " (off)"));
 			output.Write(lines.ToString());
+		}
+
+		// Not fully transparent: no widget or panel on the object or around it has faded out.
+		static bool Seen(Transform t)
+		{
+			for (; t != null; t = t.parent)
+				foreach (UIRect rect in t.GetComponents<UIRect>())
+					if (rect.alpha <= 0) return false;
+			return true;
 		}
 	}
 }
