@@ -46,6 +46,8 @@ namespace Host
 			UITownProfileWindow profile = town.profileWindow;
 			foreach (Component template in new Component[] { profile.unitPrefab, profile.towerPrefab, profile.spellPrefab, profile.tournamentPrefab, profile.achievementPrefab.transform })
 				template.gameObject.SetActive(false);
+			// The achievement template in its table, hidden with it when the profile has none.
+			profile.achievementPrefab.transform.SetParent(profile.achievementsTable.transform, false);
 			Find<PopUps>().playerMenu.gameObject.SetActive(false);
 
 			Transform right = town.transform.Find("HUD bottom right") ?? town.transform;

@@ -253,8 +253,9 @@ namespace Host
 		// The town's windows as the code reads them: the windows panel's UIPanel, the info camera's
 		// texture, an info window entry for each building id, the building menu's window buttons on
 		// their windows, the prefabs the windows copy (kept hidden), the garrison's squads with their
-		// slots, a tower slot's build and destroy sounds, three backs per queue slot, the resource
-		// counters' buttons and the panel raising them, the mentor's art, two level marks per stat bar.
+		// slots, a tower slot's build and destroy sounds, the tower shop on its background, three backs
+		// per queue slot, the resource counters' buttons and the panel raising them, the mentor's art,
+		// the timers' labels, two level marks per stat bar.
 		static void TownWindows(PlayerTownStructure town)
 		{
 			With<UIPanel>(Find<WindowsPanel>());
@@ -285,6 +286,10 @@ namespace Host
 				tower.gameObject.AddComponent<UIPlaySoundDW>();
 				tower.gameObject.AddComponent<UIPlaySoundDW>().trigger = UIPlaySoundDW.Trigger.Custom;
 			}
+			// The tower shop's entries on its background, which the code swaps for the disabled cover while
+			// no slot is selected.
+			foreach (UITownGarrisonTowerShop shop in town.garrisonTowers.towerArrayShop)
+				shop.transform.SetParent(town.garrisonTowers.towerShopBackgroundSprite.transform, false);
 			foreach (UITownSquareWindowQueueUnit slot in town.townSquareWindow.queue)
 				slot.backs = new[] { slot.backs[0], Child<UISprite>(slot, "backs 2"), Child<UISprite>(slot, "backs 3") };
 			foreach (Component counter in new Component[] { town.gold, town.iron, town.wood, town.stone, town.crystals })
@@ -292,11 +297,15 @@ namespace Host
 			town.resourcesPanel = Child<UIPanel>(town, "Resources panel");
 			ShowMeHow how = town.showMeHow;
 			With<UILocalize>(how.mentorName);
-			how.mentor.atlas = Prefab<UIAtlas>("Mentors");
-			foreach (string name in new[] { "mentor_telaydah", "mentor_adriana" })
-				how.mentor.atlas.spriteList.Add(new UISpriteData { name = name, width = 512, height = 512 });
+			Hints(how);
 			UITownUnitInfoWindow unit = town.unitInfo;
 			Name(unit, "Unit info window");
+			// The timers' labels inside what the code hides when a timer ends: its slider, its finish button.
+			Move(unit.upgradeProgressLabel, unit.upgradeProgressSlider.transform, "upgradeProgressLabel");
+			Move(unit.finishUpgradeCostLabel, unit.finishUpgradeButton.transform, "finishUpgradeCostLabel");
+			UITownBuildingInfoWindow info = town.buildingInfo;
+			Move(info.upgradeTimeRemainsLabel, info.progressSlider.transform, "upgradeTimeRemainsLabel");
+			Move(info.finishUpgradeCrystalCostLabel, info.finishUpgradeButton.transform, "finishUpgradeCrystalCostLabel");
 			// The code adds the finish animation itself; one found there means the finish is running.
 			UnityEngine.Object.DestroyImmediate(unit.upgradeProgressSlider.GetComponent<LerpSliderAnimation>());
 			foreach (UITownProgressBar bar in new[] { unit.healthProgressBar, unit.damageProgressBar, unit.speedProgressBar })
@@ -399,8 +408,10 @@ namespace Host
 			With<UIRoot>(player);
 			player.battlePanel.name = "Battle panel";
 			With<ScaleIfPhone>(player.battlePanel);
+			// The unit slots, with the button a replay presses (CuteTowers sends them OnPress).
 			for (int i = 0; i < player.battleUnits.Length; i++)
 			{
+				With<UIButton>(player.battleUnits[i]);
 				player.battleUnits[i].name = "Unit slot " + (i + 1);
 				player.battleUnits[i].transform.SetParent(player.battlePanel.transform, false);
 			}
@@ -421,20 +432,25 @@ namespace Host
 			Child<ParticleSystem>(With<UIPanel>(rating.ratingPrefab), "Particles");
 			rating.playerRatingLabel = player.playerRatingLabel;
 			rating.enemyRatingLabel = player.enemyRatingLabel;
-			// The result's three stars; a replay's result offers the next one.
+			// The result's three stars and a spent units entry per unit slot; a replay's result offers the
+			// next one.
 			UIBattleResultWindowVariant result = player.resultWindow.resultWindowVariant;
 			result.stars = new[] { result.stars[0], Child<UISprite>(result, "stars 2"), Child<UISprite>(result, "stars 3") };
+			result.spentUnits = Slots(result.spentUnits, result, "spentUnits", player.battleUnits.Length);
 			foreach (GameObject next in result.replayButtons)
 				With<NextReplayButton>(next);
-			// Choose mode: the next enemy button's price label, the minimap in a panel PVPEnemy hides.
+			// Choose mode: the show-me-how that offers the next enemy's gold, the next enemy button's price
+			// label, the minimap in a panel PVPEnemy hides.
 			PVPEnemy pvp = Find<PVPEnemy>();
+			Hints(pvp.showMeHow);
 			Child<UILabel>(pvp.uiBattleNextEnemy, "Price label");
 			pvp.uiBattleMinimap.transform.SetParent(Child<Transform>(pvp, "Minimap panel"), false);
 			TopPlayers(player.topPlayers);
 			// The fader pauses the game while shown: hidden until PvP's opponent changes show it.
 			pvp.uiBattleFader.gameObject.SetActive(false);
-			// Choose mode's way back to town without attacking.
-			With<UIBattleLoadSceneOnTap>(pvp.uiBattleBack2Town);
+			// Choose and visit mode's buttons (PVPEnemy's own handlers): hidden until PVPEnemy.Init shows them.
+			pvp.uiBattleNextEnemy.gameObject.SetActive(false);
+			pvp.uiBattleBack2Town.gameObject.SetActive(false);
 			// Shown by the flight over the field only.
 			player.skipFlyingCameraButton.gameObject.SetActive(false);
 			if (under == null)
@@ -531,9 +547,7 @@ namespace Host
 			for (int i = 0; i < squads.Length; i++)
 				Child<DefenseContructor.DefenseSquadSlotSetContent>(hud.wavesMenu.transform, "Squad button " + (i + 1)).object_id = squads[i];
 			Child<UIButton>(hud.crystal, "Button");
-			hud.showMeHow.mentor.atlas = Prefab<UIAtlas>("Mentors");
-			foreach (string name in new[] { "mentor_telaydah", "mentor_adriana" })
-				hud.showMeHow.mentor.atlas.spriteList.Add(new UISpriteData { name = name, width = 512, height = 512 });
+			Hints(hud.showMeHow);
 			UIButton destroy = Prefab<UIButton>("Destroy tower button");
 			destroy.GetComponent<BoxCollider>().size = new Vector3(2, 2, 2);
 			EngineLoop.AddResource("Sprites/Destroy tower button", destroy.gameObject);
@@ -578,16 +592,32 @@ namespace Host
 			return Resource(path, asset.transform);
 		}
 
-		// The tutorial's tooltip: panels, the mentors' sprites in an atlas (blank art of their size), and
-		// the overlay's material that the miss-click hint cuts its hole in.
+		// The mentors' sprites in an atlas (blank art of their size).
+		static UIAtlas Mentors()
+		{
+			UIAtlas atlas = Prefab<UIAtlas>("Mentors");
+			foreach (string name in new[] { "mentor_telaydah", "mentor_adriana" })
+				atlas.spriteList.Add(new UISpriteData { name = name, width = 512, height = 512 });
+			return atlas;
+		}
+
+		// A show-me-how: the mentors' atlas, and the plain text's bubble (background and text) in a child
+		// of its own, which the other pop-ups hide (ShowMeHow.DisableAll).
+		static void Hints(ShowMeHow how)
+		{
+			how.mentor.atlas = Mentors();
+			Transform bubble = Child<Transform>(how, "bubble");
+			Move(how.background, bubble, "background");
+			Move(how.text, bubble, "text");
+		}
+
+		// The tutorial's tooltip: panels, the mentors' atlas, and the overlay's material that the
+		// miss-click hint cuts its hole in.
 		static void Tooltips(TooltipSystem system)
 		{
 			Tooltip tooltip = system.tooltip;
 			With<UIPanel>(tooltip);
-			UIAtlas atlas = Prefab<UIAtlas>("Mentors");
-			foreach (string name in new[] { "mentor_telaydah", "mentor_adriana" })
-				atlas.spriteList.Add(new UISpriteData { name = name, width = 512, height = 512 });
-			tooltip.mentorSprite.atlas = atlas;
+			tooltip.mentorSprite.atlas = Mentors();
 			tooltip.overlayTexture.material = (Material)Activator.CreateInstance(typeof(Material), true);
 			tooltip.overlayTexture.gameObject.SetActive(false);
 			With<ScaleIfPhone>(system);

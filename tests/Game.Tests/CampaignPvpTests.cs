@@ -152,7 +152,8 @@ namespace Game.Tests
 			}
 		}
 
-		// Short of gold, the search first offers the missing gold for crystals; it starts once bought.
+		// Short of gold, the search first offers the missing gold for crystals; it starts once bought. The
+		// next enemy offers its price the same way.
 		[Fact]
 		public void PvpSearchShortOfGoldOffersItForCrystals()
 		{
@@ -165,8 +166,14 @@ namespace Game.Tests
 				Assert.Equal("3", buy.crystalsValue.text);
 				Assert.Equal(-1, h.server.State.enemy);
 				Assert.True(h.Tap("buyButton"));
-				Assert.True(h.RunUntil(() => h.Scene == "PvP", 300));
+				Assert.True(InPvp(h));
 				Assert.Equal(0, h.server.State.enemy);
+				Assert.True(h.Tap("uiBattleNextEnemy"));
+				Assert.Equal("3", Label("PvP enemy/showMeHow/buyResources/crystalsValue"));
+				Assert.True(h.Tap("PvP enemy/showMeHow/buyResources/buyButton"));
+				Assert.True(h.RunUntil(() => CuteTowers.battle.enemyName == "Brisa", 300));
+				Assert.Equal(0, h.server.State.wallet.gold);
+				Assert.Empty(EngineLoop.exceptions);
 			}
 		}
 
