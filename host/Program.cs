@@ -9,12 +9,19 @@
 //   drag <path> > <path>  a finger drags a widget onto a piece of the 3D scene (NGUI, FingerGestures)
 // Options: --server starts the game server stand-in in-process on a free port (else GAME_SERVER_URL is
 // used); --state <dir> keeps PlayerPrefs and the persistent data there (default host/state); --town
-// (with --server) starts a player past the tutorial, who signs in and lands in the town.
+// (with --server) starts a player past the tutorial, who signs in and lands in the town; --attacked (with
+// --town) has him attacked while away and gifts waiting.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
+using battle.Utilities;
+using models.user;
+using models.user.battle;
+using models.user.building;
+using models.user.defense;
+using models.user.spell;
 using UnityEngine;
 
 namespace Host
@@ -26,13 +33,14 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			string state = System.IO.Path.Combine("host", "state");
-			bool server = false, town = false;
+			bool server = false, town = false, attacked = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--server") server = true;
 				else if (args[i] == "--town") town = true;
+				else if (args[i] == "--attacked") attacked = true;
 				else if (args[i] == "--state" && i + 1 < args.Length) state = args[++i];
-				else { Console.Error.WriteLine("usage: Host [--server [--town]] [--state <dir>]"); return 2; }
+				else { Console.Error.WriteLine("usage: Host [--server [--town [--attacked]]] [--state <dir>]"); return 2; }
 			}
 			SetState(state);
 			GameServer.Server gameServer = server ? GameServer.Server.Start(0) : null;
@@ -42,6 +50,8 @@ namespace Host
 				Console.WriteLine("server " + gameServer.Url);
 				if (town)
 					PastTutorial(gameServer);
+				if (town && attacked)
+					Attacked(gameServer.State);
 			}
 			try
 			{
@@ -71,18 +81,51 @@ namespace Host
 		}
 
 		// The server's player as the tutorial leaves him (named, the tutorial's buildings built, its PvP
-		// battle won) with campaign 5 open, back ten minutes later (his mines have gathered since); the
-		// device keeps his token and is out of the offline tutorial, so the start signs in and loads the town.
+		// battle won, its three waves set: warriors, archers, mages) with campaign 5 open, back ten minutes
+		// later (his mines have gathered since); the device keeps his token and is out of the offline
+		// tutorial, so the start signs in and loads the town.
 		public static void PastTutorial(GameServer.Server gameServer)
 		{
 			gameServer.EndTutorial();
 			gameServer.State.name = "Player";
+			foreach (int id in new[] { 1, 4, 7 })
+				gameServer.State.defense.waves.Add(new Wave { units = new[] { id, id, id }, moraleGrade = 1 });
 			gameServer.State.metrics[models.user.MetricType.pvp_won].value = 1;
 			gameServer.State.progress.nextCampaignId = 5;
 			models.user.WalletModel wallet = gameServer.State.wallet;
 			wallet.goldTime = wallet.foodTime = wallet.woodTime = wallet.stoneTime = GameServer.Server.Now - 600000;
 			global::Server.token = gameServer.State.token;
 			OfflineTutorial.enabled = false;
+		}
+
+		// The player attacked once while he was away: an hour ago Brisa (one of the server's opponents) sent
+		// eleven warriors two seconds apart against his waves and took his nexus (three stars, her loot
+		// taken from his wallet, revenge open), her battle kept for watching; two support gifts (250 gold, 3
+		// crystals) wait in his inbox.
+		public static void Attacked(GameServer.State s)
+		{
+			var log = new DefenseLogModel
+			{
+				_id = "d1", battleId = "d1", date = GameServer.Server.Now - 3600000, enemyName = "Brisa", enemyLevel = 1, enemyRating = 120,
+				enemyUnits = new List<UnitSlot> { new UnitSlot(23) { count = 11, healthGrade = 1, attackGrade = 1 } }, enemySpells = new List<SpellSlotModel>(),
+				starsCount = 3, damagePercent = 100, gold = 120, wood = 40, stone = 30, rating = -10, canRevenge = true, contentVersion = 1,
+			};
+			s.defenseLog.Add(log);
+			s.wallet.gold -= log.gold;
+			s.wallet.wood -= log.wood;
+			s.wallet.stone -= log.stone;
+			var frames = new Dictionary<string, PlayerActionsFrame>();
+			for (int tick = 30; tick <= 630; tick += 60)
+				frames[tick.ToString()] = new PlayerActionsFrame { unit = 23 };
+			s.finishedBattles[log.battleId] = new BattleModel
+			{
+				_id = log.battleId, enemyName = s.name, economicsLevel = 1, enemyEconomicsLevel = 1, playerNexusHealth = 300, enemyNexusHealth = 200, enemyWavesDelay = 30,
+				playerUnits = log.enemyUnits, playerSpells = log.enemySpells, enemyUnits = new List<UnitSlot> { new UnitSlot(1), new UnitSlot(4), new UnitSlot(7) },
+				enemyDefense = new DefenseModel { objects = new DefenseNodeModel[0], waves = s.defense.waves.ConvertAll(w => new Wave { units = (int[])w.units.Clone(), moraleGrade = w.moraleGrade }), towers = new[] { new UnitSlot(), new UnitSlot(), new UnitSlot() } },
+				playerActions = new BattleModel.PlayerActions { ticks = 690, starsCount = 3, frames = frames, boughtSpells = new Dictionary<string, int>() },
+			};
+			s.gifts.Add(new InboxModel { id = "g1", messageLocalizationKey = InboxChecker.supportGiftKey, messageValues = new int[0], type = 4, amount = 250 });
+			s.gifts.Add(new InboxModel { id = "g2", messageLocalizationKey = InboxChecker.supportGiftKey, messageValues = new int[0], type = 5, amount = 3 });
 		}
 
 		// Registers the scenes and loads the first.

@@ -28,7 +28,7 @@ namespace GameServer
 		{
 			On("POST", @"/battle/pve/(\d+)/start", PveStart);
 			On("POST", @"/battle/environment/(\d+)", PveStart);
-			On("GET", "/pvp/first", (m, b) => new FirstEnemyResult { battle = ChooseEnemy(0) });
+			On("GET", "/pvp/first", (m, b) => { Pay(GradeOf(1).pvpChangePrice ?? 0, 0, 0, 0); return new FirstEnemyResult { battle = ChooseEnemy(0) }; });
 			On("GET", "/pvp/next", PvpNext);
 			On("GET", @"/pvp/preview/([^/]+)/([01])", PvpPreview);
 			On("POST", "/pvp/start", (m, b) => PvpStart(Body<PvpStartCommand.Data>(b).playerUnits));
@@ -220,7 +220,8 @@ namespace GameServer
 
 		#region ending battles
 		/// <summary>
-		/// Adds battle loot and experience; every level reached pays its rewards.
+		/// Adds battle loot and experience; every level reached pays its rewards. Each resource stays
+		/// within the castle's storage, as the client's counters (ResourceStructure) keep it.
 		/// </summary>
 		void Reward(int gold, int wood, int stone, int exp)
 		{
@@ -241,6 +242,10 @@ namespace GameServer
 				w.crystal += next.crystalReward;
 				State.metrics[MetricType.crystal_res].value += next.crystalReward;
 			}
+			w.gold = Math.Min(w.gold, StorageLimit);
+			w.food = Math.Min(w.food, StorageLimit);
+			w.wood = Math.Min(w.wood, StorageLimit);
+			w.stone = Math.Min(w.stone, StorageLimit);
 		}
 
 		/// <summary>

@@ -91,6 +91,7 @@ namespace Game.Tests
 		{
 			using (var h = InTown())
 			{
+				h.server.State.wallet.gold = 990;
 				CuteTowers towers = ToMission(h, "1 - 2");
 				var drag = new System.IO.StringWriter();
 				UIBattleResultWindow window = Fight(h, towers, () =>
@@ -100,7 +101,8 @@ namespace Game.Tests
 				});
 				Assert.StartsWith("dragged", drag.ToString());
 
-				// The server got every spawn and the spell, and counted the stars and loot the client sent.
+				// The server got every spawn and the spell, and counted the stars and loot the client sent
+				// (the gold up to the castle's storage).
 				models.user.battle.BattleModel battle = h.server.State.finishedBattles.Values.Single();
 				Assert.Equal(20, battle.playerActions.frames.Values.Count(f => f.unit == 1));
 				Assert.Contains(battle.playerActions.frames.Values, f => f.spell == (int)ProjectSettings.SpellType.FreeSpell);
@@ -108,6 +110,7 @@ namespace Game.Tests
 				models.user.MissionInfo mission = h.server.State.Mission(3);
 				Assert.Equal(3, mission.starsCount);
 				Assert.Equal(300 - towers.collected.gold, mission.gold);
+				Assert.Equal(1000, h.server.State.wallet.gold);
 
 				UIBattleResultWindowVariant result = window.resultWindowVariant;
 				Assert.True(result.victoryObject.activeSelf);

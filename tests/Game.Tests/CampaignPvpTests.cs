@@ -2,13 +2,8 @@
 // battle or the filled window against the game server stand-in; then the rules under them: the
 // search's price, the daily quests' day, the season's end.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using models.user;
-using models.user.battle;
-using models.user.building;
-using models.user.defense;
-using models.user.spell;
 using Rendering;
 using UnityEngine;
 using Xunit;
@@ -40,17 +35,6 @@ namespace Game.Tests
 		static bool Shown(string path)
 		{
 			return Host.Program.FindPath(path) != null;
-		}
-
-		// Brisa's won attack on the player an hour ago, as the defence log holds it.
-		static DefenseLogModel Attack()
-		{
-			return new DefenseLogModel
-			{
-				_id = "d1", battleId = "d1", date = GameServer.Server.Now - 3600000, enemyName = "Brisa", enemyLevel = 2, enemyRating = 120,
-				enemyUnits = new List<UnitSlot> { new UnitSlot(23) { count = 3 } }, enemySpells = new List<SpellSlotModel>(),
-				starsCount = 2, damagePercent = 60, gold = 120, wood = 40, stone = 30, rating = -10, canRevenge = true, contentVersion = 1,
-			};
 		}
 
 		[Fact]
@@ -139,7 +123,7 @@ namespace Game.Tests
 				Assert.True(h.Tap("uiBattleNextEnemy"));
 				Assert.True(h.RunUntil(() => CuteTowers.battle.enemyName == "Brisa" && !PVPEnemy.thisStatic.IsNextEnemyHUDBlocked, 300));
 				Assert.Equal("12", Label("uiBattleWinLossRating/winLabel"));
-				Assert.Equal(450, h.server.State.wallet.gold);
+				Assert.Equal(400, h.server.State.wallet.gold);
 				Assert.True(h.Tap("Unit slot 1"));
 				Assert.True(h.RunUntil(() => !CuteTowers.IsEnemyChooseMode, 100));
 				Assert.Single(h.server.State.battles);
@@ -167,13 +151,15 @@ namespace Game.Tests
 				Assert.True(h.Tap("buyButton"));
 				Assert.True(h.RunUntil(() => h.Scene == "PvP", 300));
 				Assert.Equal(0, h.server.State.enemy);
+				Assert.Equal(97, h.server.State.wallet.crystal);
 			}
 		}
 
+		// The attack of the host's --attacked start (its gifts, whose window comes first, left out).
 		[Fact]
 		public void DefenceLogShowsTheAttacksAndRevengeStartsTheBattle()
 		{
-			using (var h = InTown(s => s.defenseLog.Add(Attack())))
+			using (var h = InTown(s => { Host.Program.Attacked(s); s.gifts.Clear(); }))
 			{
 				Assert.Equal("1", Label("Defense Log button/badgeLabel"));
 				Assert.True(h.RunUntil(() => Shown("youHaveBeenAttackedWindow"), 100));
@@ -182,7 +168,7 @@ namespace Game.Tests
 				Assert.Equal("Brisa", Label("Entry 000/labelEnemyName"));
 				Assert.Equal("BATTLE_LOG_LOST", Label("Entry 000/labelResult"));
 				Assert.Equal("120", Label("Entry 000/labelGold"));
-				Assert.Equal("x3", Label("Entry 000/enemyUnits 1/unitCount"));
+				Assert.Equal("x11", Label("Entry 000/enemyUnits 1/unitCount"));
 				Assert.Equal("0", Label("Defense Log button/badgeLabel"));
 				Assert.True(h.Tap("tabs 2"));
 				Assert.True(h.RunUntil(() => Shown("defenseLogWindow/noAttacksLabel"), 100));
@@ -202,17 +188,7 @@ namespace Game.Tests
 		[Fact]
 		public void ReplayFromALogEntryLoadsTheWatchedBattle()
 		{
-			using (var h = InTown(s =>
-			{
-				s.defenseLog.Add(Attack());
-				s.finishedBattles["d1"] = new BattleModel
-				{
-					_id = "d1", enemyName = "Player", economicsLevel = 2, enemyEconomicsLevel = 1, playerNexusHealth = 300, enemyNexusHealth = 200, enemyWavesDelay = 30,
-					playerUnits = new List<UnitSlot> { new UnitSlot(23) { count = 3 } }, playerSpells = new List<SpellSlotModel>(), enemyUnits = new List<UnitSlot> { new UnitSlot(1) },
-					enemyDefense = new DefenseModel { objects = new DefenseNodeModel[0], waves = new List<Wave> { new Wave { units = new[] { 1, 1, 1 }, moraleGrade = 1 } }, towers = new[] { new UnitSlot(), new UnitSlot(), new UnitSlot() } },
-					playerActions = new BattleModel.PlayerActions { ticks = 600, starsCount = 2, frames = new Dictionary<string, battle.Utilities.PlayerActionsFrame>(), boughtSpells = new Dictionary<string, int>() },
-				};
-			}))
+			using (var h = InTown(Host.Program.Attacked))
 			{
 				Assert.True(h.Tap("Defense Log button"));
 				Assert.True(h.Tap("Entry 000/replayButton"));
@@ -230,7 +206,7 @@ namespace Game.Tests
 		[Fact]
 		public void EnemyPreviewFromALogEntryAndTheVisit()
 		{
-			using (var h = InTown(s => s.defenseLog.Add(Attack())))
+			using (var h = InTown(Host.Program.Attacked))
 			{
 				Assert.True(h.Tap("Defense Log button"));
 				Assert.True(h.Tap("Entry 000"));

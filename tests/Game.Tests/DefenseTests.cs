@@ -3,7 +3,6 @@
 // refused, repair, sell, a wave's squad), which the editor saves through the defence commands, buys a
 // shield in the town, and tries the defence in a battle against the layout; then the rules they rest on.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using DefenseContructor;
 using models.user;
@@ -57,6 +56,12 @@ namespace Game.Tests
 				int price = PlayerTownStructure.GetTowerCostWood(editor.selected_node.object_id);
 				Assert.Equal(wood - price, h.server.State.wallet.wood);
 
+				// A second tower beside it is refused (the garrison's towersBlockX).
+				Touch(h, "Node Z02 X21");
+				Assert.True(h.Tap("2 Tower 2 button"));
+				Assert.Equal("[373737]SMH_DEFENSE_TOWER_NODE_BLOCKED", hud.showMeHow.text.text);
+				Assert.True(h.Tap("showMeHow/block"));
+
 				// Three barriers in a column join; a fourth beside them would block the way: refused.
 				foreach (string node in new[] { "Node Z01 X22", "Node Z02 X22", "Node Z03 X22", "Node Z04 X22" })
 				{
@@ -82,9 +87,9 @@ namespace Game.Tests
 				Host.Program.Drag(new Vector2(-3000, 0));
 				Assert.True(h.RunUntil(() => hud.wavesMenu.activeSelf, 50));
 				Touch(h, "node_prefab(Clone)");
-				Assert.True(h.Tap("1 Unit 1 button"));
-				Assert.True(h.RunUntil(() => h.server.State.defense.waves.Count == 1, 100));
-				Assert.Equal(new[] { 1, 1, 1 }, h.server.State.defense.waves[0].units);
+				Assert.True(h.Tap("2 Unit 2 button"));
+				Assert.True(h.RunUntil(() => h.server.State.defense.waves[0].units[0] == 4, 100));
+				Assert.Equal(new[] { 4, 4, 4 }, h.server.State.defense.waves[0].units);
 
 				// A barrier sold and another placed, saved by the sync as the editor closes on the way
 				// back to town.
@@ -113,9 +118,9 @@ namespace Game.Tests
 			}
 		}
 
-		// Try the defence: the Siege button (DefenseTry) plays the layout and its waves in the battle
-		// engine (DefenseBattleLauncher); the battle's corner button goes back to the editor, whose grid
-		// was taken down when the editor went off and is built again once.
+		// Try the defence: the Siege button (DefenseTry) plays the layout and the waves the tutorial left in
+		// the battle engine (DefenseBattleLauncher); the battle's corner button goes back to the editor,
+		// whose grid was taken down when the editor went off and is built again once.
 		[Fact]
 		public void TryingTheDefenceFightsTheLayoutThenGoesBackToTheEditor()
 		{
@@ -123,7 +128,6 @@ namespace Game.Tests
 			using (var h = Editor(s =>
 			{
 				s.defense.objects = new[] { new DefenseNodeModel { x = 40, y = 4, object_id = tower, object_type = 1 } };
-				s.defense.waves = new List<Wave> { new Wave { units = new[] { 1, 1, 1 }, moraleGrade = 1 } };
 			}))
 			{
 				Assert.True(h.Tap("Siege button"));

@@ -109,11 +109,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnAttackersProfileOpensFromTheDefenceLogsPlayerMenu()
 		{
-			using (var h = Town(s => s.defenseLog.Add(new DefenseLogModel
-			{
-				_id = "d1", battleId = "d1", date = GameServer.Server.Now - 3600000, enemyName = "Brisa", enemyLevel = 2, enemyRating = 120,
-				enemyUnits = new List<UnitSlot>(), enemySpells = new List<models.user.spell.SpellSlotModel>(), winnerTeam = 1, contentVersion = 1,
-			})))
+			using (var h = Town(Host.Program.Attacked))
 			{
 				UITownProfileWindow profile = PlayerTownStructure.thisStatic.profileWindow;
 				Assert.True(h.Tap("Defense Log button"));
@@ -190,11 +186,7 @@ namespace Game.Tests
 		[Fact]
 		public void SupportGiftsAreShownAndClaimedOneAfterAnother()
 		{
-			using (var h = Town(s =>
-			{
-				s.gifts.Add(new InboxModel { id = "g1", messageLocalizationKey = "GIFT_INFOSUPPORT", messageValues = new int[0], type = 4, amount = 250 });
-				s.gifts.Add(new InboxModel { id = "g2", messageLocalizationKey = "GIFT_INFOSUPPORT", messageValues = new int[0], type = 5, amount = 3 });
-			}))
+			using (var h = Town(Host.Program.Attacked))
 			{
 				UITownGiftWindow window = PlayerTownStructure.thisStatic.giftWindow;
 				Assert.True(h.RunUntil(() => window.gameObject.activeSelf, 10));
@@ -202,7 +194,7 @@ namespace Game.Tests
 				Assert.Equal("gold", window.giftSprite.spriteName);
 				Assert.True(h.Tap("giftWindow/claimButton"));
 				Assert.True(h.RunUntil(() => window.amountLabel.text == "3" && window.gameObject.activeSelf, 50));
-				Assert.Equal(750, UserModel.Instance.wallet.gold);
+				Assert.Equal(630, UserModel.Instance.wallet.gold);
 				Assert.True(h.Tap("giftWindow/claimButton"));
 				Assert.True(h.RunUntil(() => !window.gameObject.activeSelf, 50));
 				Assert.Equal(103, UserModel.Instance.wallet.crystal);

@@ -194,14 +194,15 @@ namespace Game.Tests
 
 				Tap(h, T.buildingMenu.garrisonUnitsButton);
 				GarrisonSquad squad = T.garrisonUnits.squadList[0];
+				Tap(h, squad.unitList[0].buttonDismiss);
 				Tap(h, squad.unitList[0]);
-				Assert.True(h.Tap("Squad 1/unitShop/unitGrid/Entry 00, id = 1"));
+				Assert.True(h.Tap("Squad 1/unitShop/unitGrid/Entry 01, id = 4"));
 				Tap(h, FindObjectOf<WindowsSharedGroup>().closeButton);
-				Assert.True(h.RunUntil(() => UserModel.Instance.defense.waves.Count == 1));
-				Assert.Equal(new[] { 1, 0, 0 }, S(h).defense.waves[0].units);
+				Assert.True(h.RunUntil(() => UserModel.Instance.defense.waves[0].units[0] == 4));
+				Assert.Equal(new[] { 4, 1, 1 }, S(h).defense.waves[0].units);
 				h.Frames(10);
 				Tap(h, T.buildingMenu.garrisonUnitsButton);
-				Assert.Equal("2/10", squad.moraleLabel.text);
+				Assert.Equal("6/10", squad.moraleLabel.text);
 				Tap(h, squad.upgradeWaveButton);
 				Tap(h, T.squadUpgrade.upgradeButton);
 				Assert.True(h.RunUntil(() => UserModel.Instance.defense.waves[0].moraleGrade == 2));
