@@ -1,15 +1,18 @@
 // The start (host): a console program that does the Unity engine's part for the game. It builds the
-// scenes (Scenes.cs), runs frames, and reads lines from standard input so a person can act as the player:
+// scenes (Scenes.cs), runs frames, and reads lines from standard input so a person can act as the player
+// (" #" starts a comment):
 //   tap <path>      taps the object ("Root/child/child", or a name) through UICamera.Tap
 //   frames <N>      runs N frames of 0.1 s;  wait <seconds> runs frames for that long
 //   show            prints what the screen shows: scene, windows, tooltips, labels, bars, buttons
 //   key <KeyCode>   presses a key for the next frame;  quit
+//   type <text>     types the text (\b a backspace, \n return) for the next frame (Input.inputString)
 //   touch <path>    a finger taps the screen where the camera sees the object (FingerGestures)
 //   drag <dx> <dy>  a finger drags from the screen's centre by (dx, dy) pixels (FingerGestures)
 //   drag <path> > <path>  a finger drags a widget onto a piece of the 3D scene (NGUI, FingerGestures)
-// Options: --server starts the game server stand-in in-process on a free port (else GAME_SERVER_URL is
-// used); --state <dir> keeps PlayerPrefs and the persistent data there (default host/state); --town
-// (with --server) starts a player past the tutorial, who signs in and lands in the town.
+// Options: --server starts the game server stand-in in-process on a free port, its requests logged to
+// standard error (else GAME_SERVER_URL is used); --state <dir> keeps PlayerPrefs and the persistent data
+// there (default host/state); --town (with --server) starts a player past the tutorial, who signs in and
+// lands in the town.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +42,7 @@ namespace Host
 			if (gameServer != null)
 			{
 				CommandManager.serverUrl = gameServer.Url;
+				gameServer.log = Console.Error;
 				Console.WriteLine("server " + gameServer.Url);
 				if (town)
 					PastTutorial(gameServer);
@@ -103,7 +107,7 @@ namespace Host
 
 		public static bool Execute(string line, TextWriter output)
 		{
-			string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+			string[] parts = line.Split(new[] { " #" }, 2, StringSplitOptions.None)[0].Trim().Split(new[] { ' ' }, 2);
 			string arg = parts.Length > 1 ? parts[1].Trim() : "";
 			switch (parts[0])
 			{
@@ -129,6 +133,10 @@ namespace Host
 					EngineLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 					Frame();
 					break;
+				case "type":
+					EngineLoop.TypeText(arg.Replace("\\b", "\b").Replace("\\n", "\n"));
+					Frame();
+					break;
 				case "touch":
 					go = FindPath(arg);
 					output.WriteLine(go == null ? "no object " + arg : Touch(go) ? "touched " + Path(go.transform) : "touch refused by " + Path(go.transform));
@@ -138,8 +146,8 @@ namespace Host
 					int onto = arg.IndexOf(" > ");
 					if (onto > 0)
 					{
-						GameObject from = FindPath(arg.Substring(0, onto)), to = FindPath(arg.Substring(onto + 3));
-						output.WriteLine(from == null || to == null ? "no object " + arg : DragOnto(from, to) ? "dragged " + Path(from.transform) + " onto " + Path(to.transform) : "drag refused by " + Path(from.transform));
+						GameObject from = FindPath(arg.Substring(0, onto)), to;
+						output.WriteLine(from == null ? "no object " + arg : !DragOnto(from, arg.Substring(onto + 3), out to) ? "drag refused by " + Path(from.transform) : to == null ? "no object " + arg.Substring(onto + 3) + ": the finger lifted where it started" : "dragged " + Path(from.transform) + " onto " + Path(to.transform));
 						Frame();
 						break;
 					}
@@ -148,7 +156,7 @@ namespace Host
 					Frame();
 					break;
 				default:
-					output.WriteLine("unknown line: " + line + " (tap <path>, touch <path>, drag <dx> <dy>, drag <path> > <path>, frames <N>, wait <seconds>, show, key <KeyCode>, quit)");
+					output.WriteLine("unknown line: " + line + " (tap <path>, touch <path>, drag <dx> <dy>, drag <path> > <path>, frames <N>, wait <seconds>, show, key <KeyCode>, type <text>, quit)");
 					break;
 			}
 			return true;
@@ -177,18 +185,21 @@ namespace Host
 
 		// A finger pressed on a widget (NGUI's press and drag start) and dragged onto a piece of the 3D
 		// scene: FingerGestures' drag from the widget to where the main camera sees the object, then the
-		// release. Refused, as a tap is, on a disabled button.
-		public static bool DragOnto(GameObject from, GameObject to)
+		// release. Refused, as a tap is, on a disabled button. The object is looked up once the drag has
+		// started (a tutorial step marks its cell then); with none, the finger is lifted where it started.
+		public static bool DragOnto(GameObject from, string toPath, out GameObject to)
 		{
+			to = null;
 			GesturesListeners gestures = GesturesListeners.thisStatic;
 			UICamera ui = UnityEngine.Object.FindObjectOfType<UICamera>();
 			UIButton button = from.GetComponent<UIButton>();
 			if (gestures == null || ui == null || Camera.main == null || !from.activeInHierarchy || button != null && !button.isEnabled) return false;
 			Vector2 start = ui.cachedCamera.WorldToScreenPoint(from.transform.position);
-			Vector2 end = Camera.main.WorldToScreenPoint(to.transform.position);
 			UICamera.lastTouchPosition = start;
 			UICamera.Notify(from, "OnPress", true);
 			UICamera.Notify(from, "OnDragStart", null);
+			to = FindPath(toPath);
+			Vector2 end = to == null ? start : (Vector2)Camera.main.WorldToScreenPoint(to.transform.position);
 			DragRecognizer drag = gestures.dragRecognizer;
 			bool dragged = drag.Raise(ContinuousGesturePhase.Started, start, Vector2.zero) && drag.Raise(ContinuousGesturePhase.Updated, end, end - start) && drag.Raise(ContinuousGesturePhase.Ended, end, Vector2.zero);
 			UICamera.Notify(from, "OnDragEnd", null);
@@ -229,7 +240,7 @@ namespace Host
 			foreach (Tooltip t in UnityEngine.Object.FindObjectsOfType<Tooltip>())
 				lines.AppendLine("tooltip " + Path(t.transform) + " [" + t.tooltipType + "]");
 			foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-				if (!string.IsNullOrEmpty(l.text)) lines.AppendLine("label " + Path(l.transform) + ": " + l.text);
+				if (l.enabled && !string.IsNullOrEmpty(l.text)) lines.AppendLine("label " + Path(l.transform) + ": " + l.text);
 			foreach (UIProgressBar b in UnityEngine.Object.FindObjectsOfType<UIProgressBar>())
 				lines.AppendLine("bar " + Path(b.transform) + ": " + Mathf.FloorToInt(b.value * 100) + "%");
 			foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())

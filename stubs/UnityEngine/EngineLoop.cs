@@ -10,6 +10,7 @@ namespace UnityEngine
         static AsyncOperation s_PendingOp;
         static int s_RequestFrame;
         static readonly HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
+        static string s_PendingInput = "";
 
         // Scene names in build order: Application.loadedLevel is an index into it, LoadLevel(int) reads it.
         public static string[] sceneNames = new string[0];
@@ -32,6 +33,8 @@ namespace UnityEngine
             Input.s_KeysDown.Clear();
             Input.s_KeysDown.UnionWith(s_PendingKeys);
             s_PendingKeys.Clear();
+            Input.s_InputString = s_PendingInput;
+            s_PendingInput = "";
 
             LoadPendingScene();
 
@@ -61,6 +64,7 @@ namespace UnityEngine
             Coroutine.Resume(true);
             Object.FlushDestroyed();
             Input.s_KeysDown.Clear();
+            Input.s_InputString = "";
         }
 
         static void Send(string message)
@@ -140,6 +144,9 @@ namespace UnityEngine
         // Input.GetKeyDown(key) is true during the next frame.
         public static void PressKey(KeyCode key) { s_PendingKeys.Add(key); }
 
+        // Input.inputString is the text during the next frame.
+        public static void TypeText(string text) { s_PendingInput += text; }
+
         // Forgets every object, coroutine, pending load and destroy, resource and unsaved PlayerPrefs,
         // and restarts the clock, without calling any script (for the next test).
         public static void Reset()
@@ -159,6 +166,7 @@ namespace UnityEngine
             Time.Reset();
             Input.s_KeysDown.Clear();
             s_PendingKeys.Clear();
+            Input.s_InputString = s_PendingInput = "";
             s_PendingScene = null;
             s_PendingOp = null;
             sceneNames = new string[0];

@@ -88,16 +88,15 @@ namespace Game.Tests
 				Assert.Equal(new[] { 1, 1 }, new[] { 3, 8 }.Select(id => OfflineTutorial.user.GetBuildingWithId(id).grade));
 				Assert.Equal(10, models.user.UserModel.Instance.GetHiredUnitsCount());
 
-				// Battle 2: the spell step ends as a drag starts on the free spell (the proxy hands it on);
-				// the finger then leaves it over the cell the 3D arrow marks, where the free spell casts.
+				// Battle 2: the spell step ends as a drag starts on the free spell, which makes the 3D arrow
+				// over the marked cell; the host's drag leaves the finger over it, where the free spell casts.
 				Steps(h, (TooltipType.battle_2_say_warriors_are_coming, Block), (TooltipType.battle_wait_click_spawn_warrior, Proxy),
 					(TooltipType.battle_wait_click_spawn_warrior, Proxy), (TooltipType.battle_2_say_about_spell_cannon, Block));
 				Assert.True(h.RunUntil(() => Shows(TooltipType.battle_2_wait_drag_spell_cannon)));
 				h.Frames(5);
-				GameObject.Find(Proxy).SendMessage("OnDragStart");
-				Vector2 marked = Camera.main.WorldToScreenPoint(Host.Program.FindPath("_ dynamic instance: Cast spell arrow").transform.position);
-				DragRecognizer drag = GesturesListeners.thisStatic.dragRecognizer;
-				Assert.True(drag.Raise(ContinuousGesturePhase.Updated, marked, Vector2.zero) && drag.Raise(ContinuousGesturePhase.Ended, marked, Vector2.zero));
+				var dragged = new System.IO.StringWriter();
+				Host.Program.Execute("drag Free Spell > _ dynamic instance: Cast spell arrow", dragged);
+				Assert.StartsWith("dragged", dragged.ToString());
 				Steps(h, (TooltipType.battle_2_say_mages_are_coming, Block), (TooltipType.battle_wait_click_spawn_archer, Proxy),
 					(TooltipType.battle_wait_click_spawn_archer, Proxy));
 				Fight(h);
@@ -183,8 +182,12 @@ namespace Game.Tests
 					(TooltipType.spelltowerquest_click_buildinginfo_build, Proxy), (TooltipType.town_4_wait_click_garrison_units_done, Block));
 				Assert.Equal(1, h.server.State.progress.nextCampaignId);
 				Assert.True(h.RunUntil(() => GameObject.Find("nameChooseWindow") != null));
+				// Typed on the keyboard as the host's line types: a backspace takes the "a" off, return
+				// turns the keyboard off.
 				Assert.True(h.Tap("inputLabel"));
-				PlayerTownStructure.thisStatic.nameChooseWindow.inputLabel.text = "Player1";
+				Host.Program.Execute("type Pla", System.IO.TextWriter.Null);
+				Host.Program.Execute("type \\bayer1\\n", System.IO.TextWriter.Null);
+				Assert.False(PlayerTownStructure.thisStatic.nameChooseWindow.keyboard.gameObject.activeSelf);
 				h.Frames(2);
 				var requests = new System.IO.StringWriter();
 				h.server.log = requests;
