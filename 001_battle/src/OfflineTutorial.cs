@@ -1498,7 +1498,7 @@ public static class OfflineTutorial
             user.defense2.waves = new List<Wave>();
 
         while (user.defense2.waves.Count < real_command.waveId)
-            user.defense2.waves.Add(new Wave());
+            user.defense2.waves.Add(new Wave { moraleGrade = 1 });
 
         var wave = user.defense2.waves[real_command.waveId - 1];
 

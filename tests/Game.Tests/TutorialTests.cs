@@ -196,6 +196,7 @@ namespace Game.Tests
 				Assert.Equal("Player1", h.server.State.name);
 				Assert.Equal(4, h.server.State.progress.nextCampaignId);
 				Assert.Equal(3, h.server.State.defense.waves.Count);
+				Assert.All(h.server.State.defense.waves, w => Assert.Equal(1, w.moraleGrade));
 				Assert.False(PlayerTownStructure.IsTutorial);
 			}
 		}
