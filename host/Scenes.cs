@@ -280,6 +280,8 @@ namespace Host
 					With<UISprite>(Child<GarrisonUnitsShopUnit>(squad.disabledShopUnitGrid, "Unit " + j));
 				}
 				With<UISprite>(squad.unitShop.unitPrefab);
+				// Hidden until a slot is selected (GarrisonSquad.ShowUnitShop).
+				squad.unitShop.gameObject.SetActive(false);
 			}
 			foreach (UITownGarrisonTowerPlayer tower in town.garrisonTowers.towerArrayPlayer)
 			{
