@@ -267,6 +267,9 @@ namespace Host
 			menu.garrisonTowersButton.window = town.garrisonTowers.GetComponent<Window>();
 			menu.garrisonUnitsButton.window = town.garrisonUnits.GetComponent<Window>();
 			town.spellTowerWindow.shopEntryPrefab.gameObject.SetActive(false);
+			// A spell's requirement shown with its lock only (Refresh hides the lock of an available spell).
+			UITownSpellTowerWindowShopEntry spellEntry = town.spellTowerWindow.shopEntryPrefab;
+			Move(spellEntry.requirementsLabel, spellEntry.spellLockedObject.transform, "requirementsLabel");
 			With<CastleUpgradeFinishWindowBuilding>(town.castleUpgradeFinishWindow.buildingPrefab);
 			Name(town.castleUpgradeFinishWindow, "Castle upgrade finish window");
 			Name(town.spellInfo, "Spell info window");
