@@ -136,8 +136,8 @@ namespace Game.Tests
 			}
 		}
 
-		// Short of gold, the search first offers the missing gold for crystals; it starts once bought. The
-		// next enemy offers its price the same way.
+		// Short of gold, the search first offers the missing gold for crystals; it starts once bought and
+		// leaves the client's wallet as the server's. The next enemy offers its price the same way.
 		[Fact]
 		public void PvpSearchShortOfGoldOffersItForCrystals()
 		{
@@ -153,11 +153,16 @@ namespace Game.Tests
 				Assert.True(InPvp(h));
 				Assert.Equal(0, h.server.State.enemy);
 				Assert.Equal(97, h.server.State.wallet.crystal);
+				// The client's wallet paid the search as the server did: the gold held, the rest in crystals.
+				Assert.Equal(97, UserModel.Instance.wallet.crystal);
+				Assert.Equal(0, UserModel.Instance.wallet.gold);
 				Assert.True(h.Tap("uiBattleNextEnemy"));
-				Assert.Equal("3", Label("PvP enemy/showMeHow/buyResources/crystalsValue"));
+				// No gold left: the whole 50 in crystals.
+				Assert.Equal("5", Label("PvP enemy/showMeHow/buyResources/crystalsValue"));
 				Assert.True(h.Tap("PvP enemy/showMeHow/buyResources/buyButton"));
 				Assert.True(h.RunUntil(() => CuteTowers.battle.enemyName == "Brisa", 300));
 				Assert.Equal(0, h.server.State.wallet.gold);
+				Assert.Equal(92, h.server.State.wallet.crystal);
 				Assert.Empty(EngineLoop.exceptions);
 			}
 		}
