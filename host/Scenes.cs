@@ -394,8 +394,8 @@ namespace Host
 			// The pause windows stop the game while they are open.
 			With<PauseOnEnableRestoreOnDisable>(pause.pauseWindow);
 			With<PauseOnEnableRestoreOnDisable>(pause.pauseTutorialWindow);
-			WindowsPanel panel = Find<WindowsPanel>();
-			EventDelegate.Add(pauseWindow.continueButton.onClick, () => panel.Close());
+			// Wired by name, so that PvP's copy of the battle parts keeps it.
+			pauseWindow.continueButton.onClick.Add(new EventDelegate(Find<WindowsPanel>(), "Close"));
 			Root<UIBattleStartTimer>("Start timer");
 			Root<UIBattleTimer>("Battle timer");
 			Root<ReplayBlocker>("Replay blocker");
@@ -453,9 +453,12 @@ namespace Host
 			TopPlayers(player.topPlayers);
 			// The fader pauses the game while shown: hidden until PvP's opponent changes show it.
 			pvp.uiBattleFader.gameObject.SetActive(false);
-			// Choose and visit mode's buttons (PVPEnemy's own handlers): hidden until PVPEnemy.Init shows them.
+			// Choose and visit mode's buttons (PVPEnemy's own handlers) and choose mode's ratings, with the
+			// player's gold that choose mode fills: hidden until PVPEnemy.Init shows them.
 			pvp.uiBattleNextEnemy.gameObject.SetActive(false);
 			pvp.uiBattleBack2Town.gameObject.SetActive(false);
+			pvp.uiBattleWinLossRating.gameObject.SetActive(false);
+			pvp.Gold.transform.SetParent(pvp.uiBattleWinLossRating.transform, false);
 			// Shown by the flight over the field only.
 			player.skipFlyingCameraButton.gameObject.SetActive(false);
 			if (under == null)

@@ -1,17 +1,31 @@
 // Stand-in for NGUI's EventDelegate: a list entry that calls back a method; Add/Set/Remove/Execute on lists of them.
+// One made of a target and a method's name (as the editor wires it) is kept when the object is copied.
 using System.Collections.Generic;
+using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
-    Callback mCallback;
+    [System.NonSerialized] Callback mCallback;
+    [SerializeField] MonoBehaviour mTarget;
+    [SerializeField] string mMethodName;
     public bool oneShot = false;
 
     public EventDelegate(Callback call) { mCallback = call; }
 
+    // The named method is called with its parameters' default values.
+    public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
+
     public bool Execute()
     {
+        if (mCallback == null && mTarget != null)
+        {
+            System.Reflection.MethodInfo method = mTarget.GetType().GetMethod(mMethodName);
+            method.Invoke(mTarget, System.Array.ConvertAll(method.GetParameters(), p => p.DefaultValue));
+            return true;
+        }
         if (mCallback == null) return false;
         mCallback();
         return true;
