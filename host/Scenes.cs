@@ -241,6 +241,13 @@ namespace Host
 				With<UIPanel>(entry.unitsGrid);
 				if (entry.unitsInGrid.Length == 0)
 					entry.unitsInGrid = new[] { Child<UITownBuildingInfoWindowEntry>(entry.unitsGrid, "Unit 0") };
+				// Hidden until the code fills them: the spells entry's spells (RefreshSpell), the grid's
+				// units (UpdateUnitsCount); a unit item's spells nothing fills.
+				foreach (UISpellInfo spell in entry.spells)
+					spell.gameObject.SetActive(false);
+				foreach (UISpellInfo spell in entry.unitsInGrid[0].spells)
+					spell.gameObject.SetActive(false);
+				entry.unitsInGrid[0].gameObject.SetActive(false);
 			}
 		}
 
