@@ -36,7 +36,7 @@ namespace GameServer
 			On("GET", "/quest/spelltower", QuestSpellTower);
 			On("POST", "/name/(.*)", Name);
 			On("GET", @"/level/(\d+)", (m, b) => new LevelResult { progress = State.progress });
-			On("GET", "/tutorial/finish", (m, b) => { EndTutorial(); return new TutorialFinishResult(); });
+			On("GET", "/tutorial/finish", TutorialFinish);
 			On("GET", "/game/finish", (m, b) => { EndTutorial(); return new GameFinishResult { progress = State.progress, wallet = State.wallet, buildings = State.buildings }; });
 			// No sign-in service stands behind these: every token is refused.
 			On("POST", "/link/facebook/([01])", (m, b) => { throw new Refusal(152); });
@@ -284,6 +284,20 @@ namespace GameServer
 			EndTutorial();
 			State.name = name;
 			return new NameResult { name = name, seasonEndTime = State.seasonEndTime };
+		}
+
+		/// <summary>
+		/// The played tutorial's end. Its last step started the spell tower on the device, which
+		/// paid for it (the wallet came with the name): the upgrade runs on here as the device
+		/// started it, ending after its grade's upgradeTime minutes.
+		/// </summary>
+		object TutorialFinish(Match m, string body)
+		{
+			BuildingSlot spellTower = State.Building(6);
+			if (spellTower.grade == 0 && spellTower.upgradeEndTime == null)
+				spellTower.upgradeEndTime = Now + (BuildingModelOf(6).grades[spellTower.grade].upgradeTime ?? 0) * 60000L;
+			EndTutorial();
+			return new TutorialFinishResult();
 		}
 
 		public void EndTutorial()
