@@ -18,6 +18,8 @@ public class CastleUpgradeFinishWindow : MonoBehaviour
 
 	private List<GameObject> buildings = new List<GameObject>();
 
+	private int loadedCastleLevel = -1;
+
 	/// <summary>
 	/// The WindowsPanel is looked up on the first call only and reused after that.
 	/// </summary>
@@ -35,11 +37,12 @@ public class CastleUpgradeFinishWindow : MonoBehaviour
 		// The grade of building 1 fills the caption and also picks the unlock list.
 		BuildingSlot buildingWithId = UserModel.Instance.GetBuildingWithId(1);
 		topLabel.text = string.Format(Localization.Get("YOUR_CASTLE_HAVE_BEEN_UPGRADED"), buildingWithId.grade);
-		// The building list is loaded only while it is empty. Re-enabling the window keeps the
-		// entries it already built.
-		if (buildings.Count < 1)
+		// The building list is loaded while it is empty or built for another castle level.
+		// Re-enabling the window at the same level keeps the entries it already built.
+		if (buildings.Count < 1 || loadedCastleLevel != buildingWithId.grade)
 		{
 			LoadBuildings(buildingWithId.grade);
+			loadedCastleLevel = buildingWithId.grade;
 		}
 	}
 
