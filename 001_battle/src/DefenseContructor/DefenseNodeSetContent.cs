@@ -205,7 +205,7 @@ namespace DefenseContructor
                 {
                     if (null != editor.cantBuildThereCallback)
                     {
-                        editor.cantBuildThereCallback(object_type, null, DefenseEditor.BuildRestrictionReason.MaximumIsReached);
+                        editor.cantBuildThereCallback(static_object_type, null, DefenseEditor.BuildRestrictionReason.MaximumIsReached);
                     }
                     return;
                 }
@@ -217,7 +217,7 @@ namespace DefenseContructor
                     {
                         if (null != editor.cantBuildThereCallback)
                         {
-                            editor.cantBuildThereCallback(object_type, null, DefenseEditor.BuildRestrictionReason.MaximumIsReached);
+                            editor.cantBuildThereCallback(static_object_type, null, DefenseEditor.BuildRestrictionReason.MaximumIsReached);
                         }
                         return;
                     }
@@ -231,7 +231,7 @@ namespace DefenseContructor
             editor.drag_id = static_object_id;
             editor.drag_type = static_object_type;
             editor.drag_content = DefenseEditor.CreateContent(static_object_type, static_object_id);
-            editor.drag_fence_type = object_type == DefenseModel.NodeType.barrier ? 0 : -1;
+            editor.drag_fence_type = static_object_type == DefenseModel.NodeType.barrier ? 0 : -1;
 
             DefenseNode.Encircle(editor.drag_content.transform, static_object_id, static_object_type);
             // The dragged content turns a full 360 degrees every 30 seconds, in a loop.
