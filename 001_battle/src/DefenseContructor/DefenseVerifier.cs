@@ -380,7 +380,8 @@ namespace DefenseContructor
 
                 int y = node.y / 2;
                 int x = (node.x - y % 2) / 2;
-                int count = blocks[y * max_x + x];
+                // Less the 2 that GetTowersBlocks adds to every occupied cell.
+                int count = blocks[y * max_x + x] - 2;
 
                 if (count > largest_group_of_towers)
                 {
@@ -410,7 +411,8 @@ namespace DefenseContructor
 
                 int y = node.y / 2;
                 int x = (node.x - y % 2) / 2;
-                int count = blocks[y * max_x + x];
+                // Less the 4 that GetBarriersBlocks adds to every occupied cell.
+                int count = blocks[y * max_x + x] - 4;
 
                 if (count > largest_group_of_barriers)
                 {
