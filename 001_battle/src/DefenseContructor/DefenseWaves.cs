@@ -90,6 +90,10 @@ namespace DefenseContructor
         {
             if (null != defenseTutorial && defenseTutorial.gameObject.activeSelf)
             {
+                if (selected_wave >= 0)
+                {
+                    nodes[selected_wave].visual.sprite = hexagon_sprite;
+                }
                 selected_wave = -1;
                 if (TutorialActions.waveToSelect >= 0)
                 {
