@@ -7,6 +7,8 @@ public class HideIfLoading : MonoBehaviour
     /// </summary>
     void LateUpdate()
     {
-        gameObject.SetActive(!ProjectSettingsSceneLoader.thisStatic.progressBar.gameObject.activeInHierarchy);
+        bool show = !ProjectSettingsSceneLoader.thisStatic.progressBar.gameObject.activeInHierarchy;
+        foreach (Transform child in transform)
+            child.gameObject.SetActive(show);
     }
 }
