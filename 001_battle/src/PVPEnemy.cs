@@ -275,7 +275,7 @@ public class PVPEnemy : MonoBehaviour
                     from x in FindObjectsOfType<UnitSettingsEffects>()
                     where x.gameObject.transform.parent == null && !x.name.Contains("Banner")
                     select x
-                    );
+                    ).ToList();
 
                 // Records the server time of this opponent fetch. Save writes it to storage
                 // immediately.
@@ -370,7 +370,7 @@ public class PVPEnemy : MonoBehaviour
                     from x in FindObjectsOfType<UnitSettingsEffects>()
                     where x.gameObject.transform.parent == null && !x.name.Contains("Banner")
                     select x
-                    );
+                    ).ToList();
 
                 var pvpEnemyPrefsString = (Server.Now).ToString();
                 PlayerPrefs.SetString("Pvp time", pvpEnemyPrefsString);
