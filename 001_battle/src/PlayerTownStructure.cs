@@ -706,9 +706,9 @@ public class PlayerTownStructure : MonoBehaviour
 	}
 
 	/// <summary>
-	/// An opposite action for the same unit cancels the earliest buffered one instead of being
-	/// appended. Adding and then removing one unit leaves nothing to send. Every edit restarts the
-	/// 2-second send delay in Update.
+	/// An opposite action for the same unit cancels the earliest buffered one not yet sent instead
+	/// of being appended. Adding and then removing one unit before the add is sent leaves nothing
+	/// to send. Every edit restarts the 2-second send delay in Update.
 	/// </summary>
 	public void AddUnitQueueAction(QueueAction action)
 	{
@@ -720,7 +720,7 @@ public class PlayerTownStructure : MonoBehaviour
 		{
 			QueueAction item = unit_queue_actions[i];
 
-			if (item.id == action.id && item.action != action.action)
+			if (item.id == action.id && item.action != action.action && !pending_sent.Contains(item))
 			{
 				removeItem = true;
 				unit_queue_actions.RemoveAt(i);

@@ -116,6 +116,12 @@ namespace Game.Tests
 				Assert.Empty(S(h).unitTrainQueue);
 				Assert.Contains(1, UserModel.Instance.GetHiredUnits());
 				Assert.Equal(99, S(h).wallet.crystal);
+				// A unit taken off the queue while its hiring is still on the way is taken off on the server too.
+				Assert.True(UICamera.Tap(Host.Program.FindPath("Entry 00, id = 1")));
+				Assert.True(T.RemoveBattleUnit(1));
+				Assert.True(h.RunUntil(() => UserModel.Instance.unitTrainQueue.Count == 1));
+				Assert.True(h.RunUntil(() => UserModel.Instance.unitTrainQueue.Count == 0));
+				Assert.Empty(S(h).unitTrainQueue);
 				NoExceptions();
 			}
 		}
