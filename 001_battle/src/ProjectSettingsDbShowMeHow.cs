@@ -932,7 +932,7 @@ public static class ProjectSettingsDbShowMeHow
 		foreach (var arrow in arrows)
 		{
 			if (null == arrow)
-				return;
+				continue;
 
 			var tweeners = arrow.GetComponents<UITweener>();
 			foreach (var tweener in tweeners)
