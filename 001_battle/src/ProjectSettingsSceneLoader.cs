@@ -134,7 +134,7 @@ public sealed class ProjectSettingsSceneLoader : MonoBehaviour
 
         if (null != CuteTowers.thisStatic && CuteTowers.thisStatic.battleEngine != null)
         {
-            List<Entity> list = CuteTowers.thisStatic.battleEngine.engine.entities;
+            List<Entity> list = new List<Entity>(CuteTowers.thisStatic.battleEngine.engine.entities);
             CuteTowers.thisStatic.battleEngine.engine.systems.Clear();
             CuteTowers.thisStatic.battleEngine.engine.entities.Clear();
             foreach (Entity entity in list)
