@@ -474,7 +474,10 @@ namespace Rendering.Systems
 			Transform t = unityHealth.instance.transform;
 			t.parent = healthPanel.transform;
 			SyncPosition syncPosition = unityHealth.instance.gameObject.AddComponent<SyncPosition>();
-			syncPosition.target = unityGameObject.instanceTransform;
+			if(null != unityGameObject)
+			{
+				syncPosition.target = unityGameObject.instanceTransform;
+			}
 			ComponentTowerMarker towerMarker = entity.GetComponent<ComponentTowerMarker>();
 			if(null != towerMarker)
 			{
@@ -688,7 +691,7 @@ namespace Rendering.Systems
 			foreach(Entity entity in battleEngine.engine.entities)
 			{
 				ComponentUnityGameObject unityGameObject = entity.GetComponent<ComponentUnityGameObject>();
-				if(null == unityGameObject || null == unityGameObject.effects.minimapSpriteInstance)
+				if(null == unityGameObject || null == unityGameObject.effects || null == unityGameObject.effects.minimapSpriteInstance)
 				{
 					continue;
 				}
@@ -796,7 +799,7 @@ namespace Rendering.Systems
 				targetEffectInstance = ProjectSettingsSpellEffects.thisStatic.prefabs[modificator.spellId - 1].target;
 			} else if(null != modificator.attacker) {
 				ComponentUnityGameObject unityGameObject_0 = modificator.attacker.GetComponent<ComponentUnityGameObject>();
-				if(null != unityGameObject_0.instance && null != unityGameObject_0.effects)
+				if(null != unityGameObject_0 && null != unityGameObject_0.instance && null != unityGameObject_0.effects)
 				{
 					targetEffectInstance = unityGameObject_0.effects.targetEffect;
 				}
