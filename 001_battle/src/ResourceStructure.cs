@@ -109,7 +109,9 @@ public class ResourceStructure : MonoBehaviour {
 
 	void Awake() {
 		// Captured once so every animation resets the label to its original colour.
-		initialLabelColor = currentValueLabel.color;
+		if (currentValueLabel != null) {
+			initialLabelColor = currentValueLabel.color;
+		}
 	}
 	
 	private TweenScale tweenValueLabelScale;
