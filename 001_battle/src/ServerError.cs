@@ -140,12 +140,15 @@ public class ServerError
 	}
 
 	/// <summary>
-	/// Uses the indexer, so a code that is not listed, such as 202, throws KeyNotFoundException
-	/// instead of returning a message.
+	/// Uses TryGetValue, so a code that is not listed, such as 202, returns a generic message
+	/// with the code instead of throwing.
 	/// </summary>
 	public static string GetErrorMessage(int errorCode)
 	{
-		return errorMessageForErrorCodeMapping[errorCode];
+		string message;
+		if (errorMessageForErrorCodeMapping.TryGetValue(errorCode, out message))
+			return message;
+		return "Unknown error " + errorCode;
 	}
 
 	private static Dictionary<int, string> errorMessageForErrorCodeMapping = null;

@@ -39,6 +39,7 @@ namespace Game.Tests
 			{
 				{ "/ok", new KeyValuePair<int, string>(200, "{\"status\":true}") },
 				{ "/refused", new KeyValuePair<int, string>(400, "{\"code\":111}") },
+				{ "/unlisted", new KeyValuePair<int, string>(400, "{\"code\":202}") },
 				{ "/teapot", new KeyValuePair<int, string>(418, "\"Update the game\"") },
 				{ "/down", new KeyValuePair<int, string>(503, "busy") },
 			};
@@ -74,6 +75,8 @@ namespace Game.Tests
 				RestError error = Get(client, "/refused", out result);
 				Assert.Equal(111, error.code);
 				Assert.Equal("Insufficient resources", error.message);
+				error = Get(client, "/unlisted", out result);
+				Assert.Equal("Unknown error 202", error.message);
 
 				error = Get(client, "/teapot", out result);
 				Assert.Equal(418, error.code);
