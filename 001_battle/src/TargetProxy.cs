@@ -136,8 +136,8 @@ public class TargetProxy : MonoBehaviour
         WindowsPanel windowsPanel       = GameObject.FindObjectOfType<WindowsPanel>();
 
         bool      framesNotShown        = !_UITexture.cachedGameObject.activeSelf;
-        bool      panelsClosed          = windowsPanel.IsLogicallyOpen;
-        bool      type_should_overlay   = !Tutorial.do_not_overlay.Contains(tooltipType);
+        bool      panelsClosed          = !windowsPanel.IsLogicallyOpen;
+        bool      type_should_overlay   = !do_not_overlay.Contains(tooltipType);
         bool      is_visible_tooltip    = _UILabel.cachedGameObject.activeSelf;
 
         if (framesNotShown && panelsClosed && type_should_overlay && is_visible_tooltip)

@@ -95,12 +95,12 @@ public class Tooltip : MonoBehaviour
         }
         
         // Read after SetOverlay. The plain dark overlay is used only when no highlight gap was
-        // shown, the windows panel reports IsLogicallyOpen, the type may be overlaid, the bubble
+        // shown, no window is logically open, the type may be overlaid, the bubble
         // is visible and there is no point object.
         bool framesNotShown         = !overlayTexture.cachedGameObject.activeSelf;
         bool type_should_overlay    = !Tutorial.do_not_overlay.Contains(type);
         bool pointerObjectNotSet    = string.IsNullOrEmpty(tooltip.pointObject);
-        bool panelsClosed           = windowsPanel.IsLogicallyOpen;
+        bool panelsClosed           = !windowsPanel.IsLogicallyOpen;
         bool is_visible_tooltip     = tooltipText.cachedGameObject.activeSelf;
         
         
