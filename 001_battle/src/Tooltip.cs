@@ -205,6 +205,7 @@ public class Tooltip : MonoBehaviour
         {
             for (int i = 0; i < colourObjects.Length; ++i)
             {
+                if (null == colourObjects[i]) continue;
                 TweenColor _tc = colourObjects[i].GetComponent<TweenColor>();
                 if(_tc) {
                     _tc.value = restoreHighlightObjectColours[i];
