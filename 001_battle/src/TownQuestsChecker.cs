@@ -39,7 +39,7 @@ public class TownQuestsChecker : MonoBehaviour
     }
 
     public static bool Gone2PvE(long time) {
-        return models.user.UserModel.Instance.lastPvP > time;
+        return models.user.UserModel.Instance.lastPvE > time;
     }
 
     public static bool Gone2BattleWithUnit(int id, long time) {
