@@ -705,6 +705,7 @@ static public class TutorialActions
 					}
 					if (tooltip.gameObject.activeSelf)
 					{
+						CuteTowers.thisStatic.uiBattlePlayer.UnlockTopButtons();
 						continue;
 					}
 					if (null != arrow1)
