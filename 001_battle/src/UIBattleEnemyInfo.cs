@@ -132,6 +132,7 @@ public class UIBattleEnemyInfo : MonoBehaviour
 	{
 		labelEnemyName.text = name;
 		labelEnemyLevel.text = level.ToString();
+		labelEnemyRating.text = rating.ToString();
 	}
 
 	private void RepositionLootGrid()

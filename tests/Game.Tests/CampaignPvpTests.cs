@@ -123,6 +123,7 @@ namespace Game.Tests
 				Assert.True(h.Tap("uiBattleNextEnemy"));
 				Assert.True(h.RunUntil(() => CuteTowers.battle.enemyName == "Brisa" && !PVPEnemy.thisStatic.IsNextEnemyHUDBlocked, 300));
 				Assert.Equal("12", Label("uiBattleWinLossRating/winLabel"));
+				Assert.Equal(CuteTowers.battle.enemyRating.ToString(), Label("uiBattleEnemyInfo/labelEnemyRating"));
 				Assert.Equal(400, h.server.State.wallet.gold);
 				Assert.True(h.Tap("Unit slot 1"));
 				Assert.True(h.RunUntil(() => !CuteTowers.IsEnemyChooseMode, 100));
