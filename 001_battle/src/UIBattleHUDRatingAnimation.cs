@@ -188,6 +188,10 @@ public class UIBattleHUDRatingAnimation : MonoBehaviour
 
 	void PlayRatingAnimationWithDelay(bool leftToRight, int amount, int instancesCount)
 	{
+		foreach (RatingAnimation oldAnimation in instances)
+		{
+			if (oldAnimation.instance != null) Destroy(oldAnimation.instance);
+		}
 		instances.Clear();
 
 		Vector3 rightPos = Vector3.zero;
