@@ -241,6 +241,9 @@ public class UITownDefenseLogWindow : MonoBehaviour
                 // A null result is stored as well, so the next switch to tab 1 requests the log
                 // again.
                 AttackLogChecker.thisStatic.attackLogList = result.attackLog;
+                // The list is only filled if this window is still on the attack tab.
+                if (current_tab != 1)
+                    return;
                 if (AttackLogChecker.thisStatic.attackLogList != null)
                 {
                     SetEntries(AttackLogChecker.thisStatic.attackLogList, false);
