@@ -211,6 +211,10 @@ public class UITownDefenseLogWindowEntry : MonoBehaviour
 			CuteTowers.replayArray = GetNextReplays(defenceLog.log.date);
 			CuteTowers.SetBattle(result.battleModel, null);
 			ProjectSettingsSceneLoader.thisStatic.LoadLevel(ProjectSettingsDbScenes.GetName(ProjectSettingsDbScenes.Type.Pvp));
+		}, error => {
+			ProjectSettingsSceneLoader.thisStatic.Waiting(false);
+			ProjectSettingsSceneLoader.thisStatic.gameObjectsToEnable[0].SetActive(false);
+			error.Show();
 		});
 	}
 	
