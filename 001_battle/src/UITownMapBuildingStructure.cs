@@ -309,8 +309,8 @@ public class UITownMapBuildingStructure : MonoBehaviour
 			{
 				return;
 			}
-			this.grade = grade;
 		}
+		this.grade = grade;
 
 		if (gradeTextureNames != null)
 		{
@@ -329,6 +329,7 @@ public class UITownMapBuildingStructure : MonoBehaviour
 				texture.mainTexture = Resources.Load<Texture2D>(address);
 				if (null == texture.mainTexture) {
 					Debug.LogWarning("No such texture: " + gradeTextureNames [grade]);
+					return;
 				}
 				
 				// Art is drawn at half its pixel size. For example, a 512x256 texture gives a
@@ -483,14 +484,15 @@ public class UITownMapBuildingStructure : MonoBehaviour
 
 		if (UITownCamera.focused)
 		{
-			PlayerTownStructure.thisStatic.buildingMenu.OnBuildingScroll -= buildingMenu_OnBuildingScroll;
-			GesturesListeners.thisStatic.doubleTapRecognizer.OnGesture -= DoubleTapWhileFocus;
+			var holder = UITownBuildingMenu.selectedBuilding != null ? buildings[UITownBuildingMenu.selectedBuilding.buildingId] : this;
+			PlayerTownStructure.thisStatic.buildingMenu.OnBuildingScroll -= holder.buildingMenu_OnBuildingScroll;
+			GesturesListeners.thisStatic.doubleTapRecognizer.OnGesture -= holder.DoubleTapWhileFocus;
 			
 			if (UITownBuildingMenu.selectedBuilding != null)
 			{
 				if (ProjectSettingsUser.hideBuildingCaptions)
 				{
-					buildings[buildingId].buildingCaption.GetComponent<UITownBuildingCaption>().Toggle(false);
+					buildings[UITownBuildingMenu.selectedBuilding.buildingId].buildingCaption.GetComponent<UITownBuildingCaption>().Toggle(false);
 				}
 
 				PlayerTownStructure.thisStatic.buildingMenu.UnselectBuilding();
