@@ -42,8 +42,8 @@ public class UITownMapBuildings : MonoBehaviour {
 	{
 		int index = ProjectSettingsDbBuildings.BuildingsScrollIds.ToList().IndexOf(currentBuildingId);
 		
-		// The first id wraps to the last.
-		if (index == 0)
+		// The first id wraps to the last. An id not in the list gives -1, so the last id comes back.
+		if (index <= 0)
 		{
 			index = ProjectSettingsDbBuildings.BuildingsScrollIds.Length;
 		}
