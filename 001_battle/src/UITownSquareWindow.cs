@@ -44,9 +44,11 @@ public class UITownSquareWindow : MonoBehaviour
     private bool isQueueEmpty;
     
     /// <summary>
-    /// Highest hired-unit count seen so far. Hand slots are rewritten only when the count grows.
+    /// Hired-unit count last written to the hand slots. Hand slots are rewritten when the hired units change.
     /// </summary>
     private int handCount;
+
+    private List<int> shownHand = new List<int>();
     
     public float scrollHorizontalPosition { 
         get { 
@@ -97,15 +99,16 @@ public class UITownSquareWindow : MonoBehaviour
     public void RefreshHand()
     {
         List<int> handUnits = new List<int>(UserModel.Instance.GetHiredUnits());
-        // handUnitList needs at least as many slots as there are hired units, or the loop runs
-        // past its end.
-        if (handUnits.Count > handCount)
+        // Slots past the hired units are hidden; hired units past the last slot are not shown.
+        if (handUnits.Count != handCount || !handUnits.SequenceEqual(shownHand))
         {
             handCount = handUnits.Count;
+            shownHand = handUnits;
 
-            for (int i = 0; i < handUnits.Count; i++)
+            for (int i = 0; i < handUnitList.Length; i++)
             {
-                handUnitList[i].SetUnitID(handUnits[i]);
+                handUnitList[i].gameObject.SetActive(i < handUnits.Count);
+                if (i < handUnits.Count) handUnitList[i].SetUnitID(handUnits[i]);
             }
         }
     }
