@@ -381,6 +381,9 @@ public class UITownUnitInfoWindow : MonoBehaviour
 			
 	private void OnEnable()
 	{
+		if(unitID < 1)
+			return;
+
         OnLocalize();
 	}
 		
