@@ -17,8 +17,9 @@ namespace battle.Common
         {
             PriorityQueueEntry<T> pushItem = new PriorityQueueEntry<T>(item, priority);
 
-            if (head == null)
+            if (head == null || pushItem.priority <= head.priority)
             {
+                pushItem.next = head;
                 head = pushItem;
             }
             else
