@@ -147,6 +147,7 @@ namespace battle.Systems
         }
         if (pathAgent.path_advance >= pathAgent.path.Length - 1) 
         {
+          pathAgent.path = null;
           ai.state = ComponentAi.State.IdleAction;
           ai.stateChange = true;
           ai.period = 300;
