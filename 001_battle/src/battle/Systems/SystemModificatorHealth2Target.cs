@@ -48,6 +48,8 @@ namespace battle.Systems
 		public int damage_percent {
 			get 
 			{
+				if(total_health <= 0)
+					return 0;
 				return (100 - (int)(100  * current_health / total_health));
 			}
 		}
