@@ -65,6 +65,7 @@ namespace battle.Systems
         /// 5, or the dictionary lookups in TryCastFreeSpell throw KeyNotFoundException.
         /// </summary>
         private int requestedFreeSpellId = 5;
+        private int lastSpellCastTick = -1;
         
         public SystemPlayer(List<UnitSlot> playerUnits, List<SpellModel> spellModels, List<SpellSlotModel> spellSlots, int _energy)
 			: base()
@@ -439,6 +440,7 @@ namespace battle.Systems
 
             // The cooldown restarts only after a successful cast.
             spellCooldown.Reset();
+            lastSpellCastTick = tick;
             requestedSpellId = -1;
             requestedSpellPosition = new Vector2i(-1, -1);
         }
@@ -451,6 +453,9 @@ namespace battle.Systems
             BattleLog log = battleEngine.battleLog;
             log.AppendLine("requestedFreeSpell " + requestedFreeSpell);
             if (!requestedFreeSpell)
+                return;
+            // A paid spell already occupies this tick's frame; keep the request for the next tick.
+            if (lastSpellCastTick == tick)
                 return;
 
             var spellCooldown = spellCooldowns[requestedFreeSpellId];
@@ -486,8 +491,8 @@ namespace battle.Systems
 
             // Fill player actions
             PlayerActionsFrame frame;
-            // If TryCastSpell cast this tick, the writes below replace its spell fields in the
-            // shared frame.
+            // TryCastSpell did not cast this tick, so the spell fields of the shared frame are
+            // free for the writes below.
             if (playerActions.ContainsKey(tick))
             {
                 frame = playerActions[tick];
