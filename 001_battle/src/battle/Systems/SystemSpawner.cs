@@ -109,7 +109,8 @@ namespace battle.Systems
                         if (enemyNextWaveUnit != 0)
                         {
                             enemyNextWaveUnitReport = true;
-                            OnEnemyNextWaveUnitReport(enemyNextWaveUnit);
+                            if (OnEnemyNextWaveUnitReport != null)
+                                OnEnemyNextWaveUnitReport(enemyNextWaveUnit);
                         }
                     }
                 }
@@ -166,7 +167,10 @@ namespace battle.Systems
                     spawner.spawnEntryDelayTimer.Reset();
                     spawner.spawnPacksIndex++;
                     if (spawner.spawnCylclically)
+                    {
                         spawner.spawnPacksIndex = spawner.spawnPacksIndex % spawner.spawnPacks.Length;
+                        packs[spawner.spawnPacksIndex].unitIndex = 0;
+                    }
                 }
             }
 
