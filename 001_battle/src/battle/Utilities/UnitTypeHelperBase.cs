@@ -68,6 +68,7 @@ namespace battle.Utilities
         {
             nameForIdMapping.Clear();
             templateForIdMapping.Clear();
+            UnitsIds.Clear();
         }
     }
 }
