@@ -81,7 +81,7 @@ namespace models.user
 			
 			// Server offers are matched to local crystal products by position: the i-th offer
 			// overwrites the i-th product. The local list must be at least as long as inApps.
-			for (int i = 0; i < result.town.inApps.Count; ++i)
+			for (int i = 0; result.town != null && i < result.town.inApps.Count; ++i)
 			{
 				ProjectSettingsDbInAppProducts.InAppProduct p = ProjectSettingsDbInAppProducts.inAppProductListCrystals[i];
 				models.content.town.InApp ip = result.town.inApps[i];
