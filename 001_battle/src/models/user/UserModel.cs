@@ -307,8 +307,8 @@ namespace models.user {
 			if (tower.Length > 0) {
 				// Takes the last three unlocked ids of building 10, in list order.
 				result[2] = tower[tower.Length - 1];
-				result[1] = tower[tower.Length - 2];
-				result[0] = tower[tower.Length - 3];
+				if (tower.Length > 1) result[1] = tower[tower.Length - 2];
+				if (tower.Length > 2) result[0] = tower[tower.Length - 3];
 			}
 			return result;
 		}
