@@ -390,12 +390,12 @@ namespace models.user.building
                 var command = new CheckBuildingUpgradeCommand(id);
                 command.Run(null, 
                     delegate(CheckBuildingUpgradeResult result) {
+                        WaitForResponse_CheckBuildingUpgradeCommand = false;
                         if (result.building == null)
                             return;
                         
                         PlayerTownStructure.thisStatic.buildingMenu.LabelsRefresh();
                         PlayerTownStructure.thisStatic.UpdateResources();
-                        WaitForResponse_CheckBuildingUpgradeCommand = false;
                     },
                     delegate(RestError error) {
                         WaitForResponse_CheckBuildingUpgradeCommand = false;
@@ -413,12 +413,12 @@ namespace models.user.building
                 var command = new CheckUnitUpgradeCommand(unit.id, unit.CurrentUpgradingStat);
                 command.Run(null, 
                     delegate(CheckUnitUpgradeResult result) {
+                        WaitForResponse_CheckInnerUpgradeCommand = false;
                         if (result.unit == null)
                             return;
 
                         PlayerTownStructure.thisStatic.buildingMenu.LabelsRefresh();
                         PlayerTownStructure.thisStatic.UpdateResources();
-                        WaitForResponse_CheckInnerUpgradeCommand = false;
                     },
                     delegate(RestError error) {
                         WaitForResponse_CheckInnerUpgradeCommand = false;
@@ -444,7 +444,10 @@ namespace models.user.building
                 int progress = this.UpgradeRemainedSeconds;
                 if (progress < duration/2)
                 {
-                    upgradeEndTime = Server.Now + duration*1000/2;
+                    if (IsBuildingUpgrading)
+                        upgradeEndTime = Server.Now + duration*1000/2;
+                    else
+                        innerUpgradeEndTime = Server.Now + duration*1000/2;
                 }
             }
 
@@ -464,7 +467,7 @@ namespace models.user.building
                 return;
 
             // Fraction of elapsed over total, e.g. 600 / 900 ≈ 0.67.
-            if (IsAnyUpgradeActive)
+            if (IsAnyUpgradeActive && ui.progressBar != null)
             {
                 float progress = (float)this.CurrentUpgradeDurationSeconds / (float)this.UpgradeDurationSeconds;
                 ui.progressBar.slider.value = progress;
@@ -621,9 +624,9 @@ namespace models.user.building
                 {
                     if (userModel.GetUnitById(unlockedUnits[unlockedUnits.Length - 1]).CanBeTrained)
                         return true;
-                    if (userModel.GetUnitById(unlockedUnits[unlockedUnits.Length - 2]).CanBeTrained)
+                    if (unlockedUnits.Length > 1 && userModel.GetUnitById(unlockedUnits[unlockedUnits.Length - 2]).CanBeTrained)
                         return true;
-                    if (userModel.GetUnitById(unlockedUnits[unlockedUnits.Length - 3]).CanBeTrained)
+                    if (unlockedUnits.Length > 2 && userModel.GetUnitById(unlockedUnits[unlockedUnits.Length - 3]).CanBeTrained)
                         return true;
                 }
                 else
