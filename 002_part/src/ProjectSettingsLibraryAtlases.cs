@@ -168,6 +168,10 @@ public class ProjectSettingsLibraryAtlases {
         }
         foreach (KeyValuePair<string, Texture> entry in textureMapping)
         {
+            if (entry.Value == null)
+            {
+                continue;
+            }
             if (entry.Value.name.IndexOf("dragonsLogo") >= 0 || entry.Value.name.IndexOf("splash") >= 0)
             {
                 newTextureMapping.Add(entry.Key, entry.Value);
