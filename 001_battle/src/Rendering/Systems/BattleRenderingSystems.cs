@@ -720,23 +720,23 @@ namespace Rendering.Systems
 			int spellId = -1;
 			Vector3 spellPosition = Vector3.zero;
 			Pf.HexGrid grid = battleEngine.searchGrid;
-			var component = entity.GetComponent<ComponentModificatorHealthAoe>();
-			if(null != component)
+			var healthAoe = entity.GetComponent<ComponentModificatorHealthAoe>();
+			if(null != healthAoe)
 			{
-				spellId = component.spellId;
-				spellPosition = grid.GetByLogic(component.position).world_position.ToVector3();
+				spellId = healthAoe.spellId;
+				spellPosition = grid.GetByLogic(healthAoe.position).world_position.ToVector3();
 			} else {
-				var component_0 = entity.GetComponent<ComponentModificatorReceptivityAoe>();
-				if(null != component_0)
+				var receptivityAoe = entity.GetComponent<ComponentModificatorReceptivityAoe>();
+				if(null != receptivityAoe)
 				{
-					spellId = component_0.spellId;
-					spellPosition = grid.GetByLogic(component_0.position).world_position.ToVector3();
+					spellId = receptivityAoe.spellId;
+					spellPosition = grid.GetByLogic(receptivityAoe.position).world_position.ToVector3();
 				} else {
-					var component_1 = entity.GetComponent<ComponentModificatorSpeedAoe>();
-					if(null != component_1)
+					var speedAoe = entity.GetComponent<ComponentModificatorSpeedAoe>();
+					if(null != speedAoe)
 					{
-						spellId = component_1.spellId;
-						spellPosition = grid.GetByLogic(component_1.position).world_position.ToVector3();
+						spellId = speedAoe.spellId;
+						spellPosition = grid.GetByLogic(speedAoe.position).world_position.ToVector3();
 					}
 				}
 			}
@@ -798,10 +798,10 @@ namespace Rendering.Systems
 			{
 				targetEffectInstance = ProjectSettingsSpellEffects.thisStatic.prefabs[modificator.spellId - 1].target;
 			} else if(null != modificator.attacker) {
-				ComponentUnityGameObject unityGameObject_0 = modificator.attacker.GetComponent<ComponentUnityGameObject>();
-				if(null != unityGameObject_0 && null != unityGameObject_0.instance && null != unityGameObject_0.effects)
+				ComponentUnityGameObject attackerGameObject = modificator.attacker.GetComponent<ComponentUnityGameObject>();
+				if(null != attackerGameObject && null != attackerGameObject.instance && null != attackerGameObject.effects)
 				{
-					targetEffectInstance = unityGameObject_0.effects.targetEffect;
+					targetEffectInstance = attackerGameObject.effects.targetEffect;
 				}
 			}
 			if(null != targetEffectInstance)
