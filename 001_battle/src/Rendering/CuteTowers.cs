@@ -1132,8 +1132,8 @@ namespace Rendering
 			// Recorded actions are keyed by tick as a decimal string. Actions for the current tick
 			// are carried out, while the UI for later ticks is animated ahead of them.
 			var key = tick.ToString();
-			var key_1 = (tick + unitTickClick).ToString();
-			var key_30 = (tick + spellTickCast).ToString();
+			var unitClickKey = (tick + unitTickClick).ToString();
+			var spellCastKey = (tick + spellTickCast).ToString();
 
 			int id;
 			if (battle.playerActions.boughtSpells != null && battle.playerActions.boughtSpells.TryGetValue(key, out id))
@@ -1181,15 +1181,15 @@ namespace Rendering
 				}
 				// A unit spawned on the next tick gets its slot button pressed one tick early, so
 				// the press is visible before the spawn at tick + 1.
-				if (battle.playerActions.frames.TryGetValue(key_1, out frame))
+				if (battle.playerActions.frames.TryGetValue(unitClickKey, out frame))
 				{
 					if (frame.unit != null)
 					{
-						var unit_1 = frame.unit.Value;
+						var clickedUnit = frame.unit.Value;
 
 						foreach (var slot in uiBattlePlayer.battleUnits)
 						{
-							if (slot.GetId() == unit_1)
+							if (slot.GetId() == clickedUnit)
 							{
 								// have to use string name here because HoldButton/UIButton is still not defined here
 								slot.gameObject.SendMessage("OnPress", true);
@@ -1202,7 +1202,7 @@ namespace Rendering
 				}
 				// A spell cast 30 ticks ahead starts its drag now. MoveSpell and MoveFreeSpell
 				// move over spellTickCast frames toward the target cell.
-				if (battle.playerActions.frames.TryGetValue(key_30, out frame))
+				if (battle.playerActions.frames.TryGetValue(spellCastKey, out frame))
 				{
 					if (frame.spell != null)
 					{
