@@ -202,10 +202,7 @@ public class AvailableUpgradesWindow : MonoBehaviour
 			WalletModel wallet = instance.wallet;
 			models.user.building.BuildingSlot building = instance.GetBuildingWithId(PlayerTownStructure.thisStatic.UpgradingBuildingID);
 			int requiredCrystal = PlayerTownStructure.thisStatic.RequiredCrystalForBuildingUpgradeFinish;
-			int num = wallet.crystal;
-			int num2 = requiredCrystal;
-			bool flag = num >= num2;
-			if (!flag)
+			if (wallet.crystal < requiredCrystal)
 			{
 				PlayerTownStructure.thisStatic.showMeHow.SetBuyCrystals(requiredCrystal - wallet.crystal);
 			}
@@ -224,12 +221,9 @@ public class AvailableUpgradesWindow : MonoBehaviour
 						// The balance is checked again here because it may have changed since the
 						// click. On a shortfall, the prompt gets the missing amount as a positive
 						// number, and returning false leaves the building unchanged.
-						int num3 = wallet.crystal - requiredCrystal;
-						int num4 = num3;
-						bool flag2 = num4 < 0;
-						if (flag2)
+						if (wallet.crystal < requiredCrystal)
 						{
-							PlayerTownStructure.thisStatic.showMeHow.SetBuyCrystals(-num3);
+							PlayerTownStructure.thisStatic.showMeHow.SetBuyCrystals(requiredCrystal - wallet.crystal);
 							return false;
 						}
 						PlayerTownStructure.thisStatic.crystals.AnimateByValue(-requiredCrystal);
@@ -245,8 +239,7 @@ public class AvailableUpgradesWindow : MonoBehaviour
 						PlayerTownStructure.thisStatic.UpdateResources();
 						PlayerTownStructure.thisStatic.ResourceCountUpdate(UserModel.Instance.wallet);
 						// Analytics are sent only outside the tutorial and for non-tester users.
-						bool flag2 = UserModel.Instance != null && !PlayerTownStructure.IsTutorial && !UserModel.Instance.tester;
-						if (flag2)
+						if (UserModel.Instance != null && !PlayerTownStructure.IsTutorial && !UserModel.Instance.tester)
 						{
 							DevToDevSDK.InAppPurchase("finish", "building", 1, requiredCrystal, "crystals");
 						}
@@ -280,13 +273,10 @@ public class AvailableUpgradesWindow : MonoBehaviour
 			WalletModel wallet = instance.wallet;
 			int buildingId = BuildingModel.GetByUnitId(PlayerTownStructure.thisStatic.UpgradingUnitIDs[0]).buildingId;
 			models.user.building.BuildingSlot building = instance.GetBuildingWithId(buildingId);
-			int num = PlayerTownStructure.thisStatic.RequiredCrystalForInnerUpgradeFinish(building.id);
-			int crystal = wallet.crystal;
-			int num2 = num;
-			bool flag = crystal >= num2;
-			if (!flag)
+			int requiredCrystal = PlayerTownStructure.thisStatic.RequiredCrystalForInnerUpgradeFinish(building.id);
+			if (wallet.crystal < requiredCrystal)
 			{
-				PlayerTownStructure.thisStatic.showMeHow.SetBuyCrystals(num - wallet.crystal);
+				PlayerTownStructure.thisStatic.showMeHow.SetBuyCrystals(requiredCrystal - wallet.crystal);
 			}
 			else
 			{
@@ -338,13 +328,10 @@ public class AvailableUpgradesWindow : MonoBehaviour
 			UserModel instance = UserModel.Instance;
 			WalletModel wallet = instance.wallet;
 			models.user.building.BuildingSlot building = instance.GetBuildingWithId(10);
-			int num = PlayerTownStructure.thisStatic.RequiredCrystalForInnerUpgradeFinish(building.id);
-			int crystal = wallet.crystal;
-			int num2 = num;
-			bool flag = crystal >= num2;
-			if (!flag)
+			int requiredCrystal = PlayerTownStructure.thisStatic.RequiredCrystalForInnerUpgradeFinish(building.id);
+			if (wallet.crystal < requiredCrystal)
 			{
-				PlayerTownStructure.thisStatic.showMeHow.SetBuyCrystals(num - wallet.crystal);
+				PlayerTownStructure.thisStatic.showMeHow.SetBuyCrystals(requiredCrystal - wallet.crystal);
 			}
 			else
 			{
