@@ -20,15 +20,15 @@ public class UITownProfileWindowSpell : MonoBehaviour
     this.spellID = id;
     this.spellSprite.spriteName = ProjectSettingsDbSpells.spriteSquare[this.spellID];
     // Takes the first slot with this id; null means the player has no such spell.
-    models.user.spell.SpellSlotModel spellSlotModel = ((IEnumerable<models.user.spell.SpellSlotModel>) spells).Where<models.user.spell.SpellSlotModel>((System.Func<models.user.spell.SpellSlotModel, bool>) (x => x.id == id)).FirstOrDefault<models.user.spell.SpellSlotModel>();
+    models.user.spell.SpellSlotModel spellSlotModel = spells.Where(x => x.id == id).FirstOrDefault();
     if (spellSlotModel != null)
     {
       // Grades start at zero, so grade 2 shows as level 3, the only level given the red
       // background.
-      int num = spellSlotModel.grade + 1;
-      this.levelLabel.text = num.ToString();
+      int level = spellSlotModel.grade + 1;
+      this.levelLabel.text = level.ToString();
       this.lockSprite.gameObject.SetActive(false);
-      this.levelBackgroundSprite.spriteName = num != 3 ? "circleIcon_backgroundBlue" : "circleIcon_backgroundRed";
+      this.levelBackgroundSprite.spriteName = level != 3 ? "circleIcon_backgroundBlue" : "circleIcon_backgroundRed";
     }
     else
     {

@@ -20,32 +20,32 @@ public class UITownProfileWindowTournamentEntry : MonoBehaviour
   public void Set(models.user.TournamentHistoryEntryModel trnmnt)
   {
     // League is zero-based, so league 0 uses sprite "league_1".
-    this.leagueSprite.spriteName = "league_" + (object) (trnmnt.league + 1);
-    int num1 = trnmnt.position + 1;
+    this.leagueSprite.spriteName = "league_" + (trnmnt.league + 1);
+    int place = trnmnt.position + 1;
     // Position is zero-based. Places 1 to 3 show a medal sprite with no text, and later places
     // show the number on "place_n".
-    switch (num1)
+    switch (place)
     {
       case 1:
       case 2:
       case 3:
         this.placeLabel.text = string.Empty;
-        this.placeSprite.spriteName = string.Format("place_{0}", (object) (int) (trnmnt.position + 1));
+        this.placeSprite.spriteName = string.Format("place_{0}", place);
         break;
       default:
-        this.placeLabel.text = (trnmnt.position + 1).ToString();
+        this.placeLabel.text = place.ToString();
         this.placeSprite.spriteName = "place_n";
         break;
     }
     this.ratingLabel.text = trnmnt.rating.ToString();
     this.rewardLabel.text = trnmnt.reward.ToString();
     // Server.Now and seasonEndTime are in milliseconds, hence the division by 1000.
-    long num2 = Server.Now;
-    if (num2 <= trnmnt.seasonEndTime)
-      UnityEngine.Debug.LogWarning((object) ("Current time is: " + (object) num2 + ". Attack time is: " + (object) trnmnt.seasonEndTime));
+    long now = Server.Now;
+    if (now <= trnmnt.seasonEndTime)
+      UnityEngine.Debug.LogWarning("Current time is: " + now + ". Attack time is: " + trnmnt.seasonEndTime);
     // A season not yet ended gives zero or fewer seconds. The 5-second floor below still yields a
     // positive age.
-    int seconds = (int) ((num2 - trnmnt.seasonEndTime) / 1000L);
+    int seconds = (int) ((now - trnmnt.seasonEndTime) / 1000L);
     this.dateLabel.text = this.SecondsToStringTime(seconds);
   }
 
@@ -55,26 +55,25 @@ public class UITownProfileWindowTournamentEntry : MonoBehaviour
   /// </summary>
   private string SecondsToStringTime(int seconds)
   {
-    int num1 = Mathf.Max(seconds, 5);
-    string empty = string.Empty;
-    int num2 = 0;
-    for (int index = 0; index < UITownProfileWindowTournamentEntry.durations.Length && num2 < 2; ++index)
+    int remaining = Mathf.Max(seconds, 5);
+    string result = string.Empty;
+    int shown = 0;
+    for (int index = 0; index < durations.Length && shown < 2; ++index)
     {
-      int num3 = UITownProfileWindowTournamentEntry.durations[index];
-      int num4 = num1 / num3;
+      int duration = durations[index];
+      int count = remaining / duration;
       // After the first unit is shown, zero-valued units are skipped without being counted.
-      if (num4 != 0 || num2 != 0)
+      if (count != 0 || shown != 0)
       {
-        if (num4 != 0)
+        if (count != 0)
         {
-          object[] objArray = new object[4]{ (object) empty, (object) num4, (object) Localization.Get(UITownProfileWindowTournamentEntry.symbols[index]), null };
-          empty = string.Concat(objArray);
-          empty += num4 > 0 ? (object) " " : (object) string.Empty;
-          num1 -= num4 * num3;
-          ++num2;
+          result = result + count + Localization.Get(symbols[index]);
+          result += count > 0 ? " " : string.Empty;
+          remaining -= count * duration;
+          ++shown;
         }
       }
     }
-    return empty + Localization.Get("AGO");
+    return result + Localization.Get("AGO");
   }
 }

@@ -19,17 +19,17 @@ public class UITownProfileWindowUnit : MonoBehaviour
   {
     this.unitID = id;
     this.unitSprite.spriteName = ProjectSettingsDbUnits.sprites[this.unitID];
-    models.user.building.UnitSlot unitSlot = ((IEnumerable<models.user.building.UnitSlot>) units).Where<models.user.building.UnitSlot>((System.Func<models.user.building.UnitSlot, bool>) (x => x.id == id)).FirstOrDefault<models.user.building.UnitSlot>();
+    models.user.building.UnitSlot unitSlot = units.Where(x => x.id == id).FirstOrDefault();
     if (unitSlot != null)
     {
       // The level is the sum of the three zero-based grades plus one. For example, grades 3, 3 and
       // 3 give level 10.
-      int num = unitSlot.attackGrade + unitSlot.healthGrade + unitSlot.speedGrade + 1;
-      this.levelLabel.text = num.ToString();
-      bool flag = models.content.UnitModel.idToType[unitSlot.id] == models.content.UnitType.Tower;
+      int level = unitSlot.attackGrade + unitSlot.healthGrade + unitSlot.speedGrade + 1;
+      this.levelLabel.text = level.ToString();
+      bool isTower = models.content.UnitModel.idToType[unitSlot.id] == models.content.UnitType.Tower;
       // Towers get the red background at level 7, and other units at level 10.
-      int num1 = flag ? 7 : 10;
-      this.levelBackgroundSprite.spriteName = num != num1 ? "circleIcon_backgroundBlue" : "circleIcon_backgroundRed";
+      int maxLevel = isTower ? 7 : 10;
+      this.levelBackgroundSprite.spriteName = level != maxLevel ? "circleIcon_backgroundBlue" : "circleIcon_backgroundRed";
       this.lockSprite.gameObject.SetActive(false);
     }
     else
