@@ -52,8 +52,6 @@ public class TutorialPveEndCommand : CommandBase<TutorialBattleEndResult>
 	protected override string GetPath()
 	{
 		// Example: levelId 3 gives "/battle/tutorial/3".
-		string str = "/battle/tutorial/";
-		int num = this.levelId;
-		return str + num;
+		return "/battle/tutorial/" + this.levelId;
 	}
 }

@@ -32,8 +32,8 @@ namespace Command.user
 			if (instance.IsAuthenticated())
 			{
 				AchievementModel byId = AchievementModel.GetById(this.achievementId);
-				string str = byId.googleId;
-				if (!string.IsNullOrEmpty(str))
+				string googleId = byId.googleId;
+				if (!string.IsNullOrEmpty(googleId))
 				{
 					int count = progressModel.claimedAchievements.Count;
 					// The score is five per claimed achievement, so 4 claimed report 20. Success
@@ -41,7 +41,7 @@ namespace Command.user
 					instance.ReportScore(count * 5, "YOUR_LEADERBOARD_ID", (bool success) => {
 					});
 					// Progress 100 marks the achievement complete.
-					instance.ReportProgress(str, 100, (bool success) => {
+					instance.ReportProgress(googleId, 100, (bool success) => {
 					});
 				}
 			}
