@@ -26,13 +26,13 @@ public class UITownProfileWindowAchievementsEntry : MonoBehaviour
 
   public void OnLocalize()
   {
-    string key1 = string.Format("ACHIEVEMENT_CAPTION_ID_{0}", (object) this.id);
-    this.captionLabel.text = Localization.Get(key1);
-    string key2 = string.Format("ACHIEVEMENT_DESCRIPTION_ID_{0}", (object) this.id);
+    string captionKey = string.Format("ACHIEVEMENT_CAPTION_ID_{0}", this.id);
+    this.captionLabel.text = Localization.Get(captionKey);
+    string descriptionKey = string.Format("ACHIEVEMENT_DESCRIPTION_ID_{0}", this.id);
     // The description text is a format string whose {0} takes the formatted prerequisitesValue.
-    string format = Localization.Get(key2);
+    string format = Localization.Get(descriptionKey);
     string arg = this.prerequisitesValue.FormatNumber(false);
-    this.prerequisitesLabel.text = string.Format(format, (object) arg);
+    this.prerequisitesLabel.text = string.Format(format, arg);
   }
 
   private void OnEnable()
