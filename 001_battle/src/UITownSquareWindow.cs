@@ -44,10 +44,8 @@ public class UITownSquareWindow : MonoBehaviour
     private bool isQueueEmpty;
     
     /// <summary>
-    /// Hired-unit count last written to the hand slots. Hand slots are rewritten when the hired units change.
+    /// Hired units last written to the hand slots. Hand slots are rewritten when the hired units change.
     /// </summary>
-    private int handCount;
-
     private List<int> shownHand = new List<int>();
     
     public float scrollHorizontalPosition { 
@@ -100,9 +98,8 @@ public class UITownSquareWindow : MonoBehaviour
     {
         List<int> handUnits = new List<int>(UserModel.Instance.GetHiredUnits());
         // Slots past the hired units are hidden; hired units past the last slot are not shown.
-        if (handUnits.Count != handCount || !handUnits.SequenceEqual(shownHand))
+        if (!handUnits.SequenceEqual(shownHand))
         {
-            handCount = handUnits.Count;
             shownHand = handUnits;
 
             for (int i = 0; i < handUnitList.Length; i++)
