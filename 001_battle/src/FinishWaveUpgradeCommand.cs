@@ -4,7 +4,7 @@ using models.user.building;
 using models.user.defense;
 using UnityEngine;
 /// <summary>
-/// Completes a wave upgrade; only the wallet and the building slot state change.
+/// Completes a wave upgrade; the wallet, the wave and the building slot state change.
 /// </summary>
 public class FinishWaveUpgradeCommand : CommandBase<FinishWaveUpgradeResult>
 {
@@ -19,7 +19,7 @@ public class FinishWaveUpgradeCommand : CommandBase<FinishWaveUpgradeResult>
 		UserModel um = UserModel.Instance;
 		um.wallet = result.wallet;
 
-		Wave wave = UserModel.Instance.defense2.waves[result.waveId - 1];
+		UserModel.Instance.defense2.waves[result.waveId - 1] = result.wave;
 
 		// Building 11's slot is recomputed before UpgradeFinished is called.
 		BuildingSlot bs = UserModel.Instance.GetBuildingWithId(11);
