@@ -138,12 +138,18 @@ namespace Host
 			crystals.layout2 = Child<Transform>(crystals.crystalScrollView, "Layout 2").gameObject;
 			crystals.crystalButtonGrid1 = Child<UIGrid>(crystals.layout1.transform, "Grid");
 			crystals.crystalButtonGrid2 = Child<UIGrid>(crystals.layout2.transform, "Grid");
+			CrystalEntries(crystals);
+			return window;
+		}
+
+		// A crystal shop's entries, one for each pack in each of its two layouts.
+		public static void CrystalEntries(UITownCrystalShopWindow crystals)
+		{
 			for (int i = 1; i <= ProjectSettingsDbInAppProducts.inAppProductListCrystals.Count; i++)
 			{
 				With<BoxCollider>(Child<UITownCrystalShopWindowEntryLayout1>(crystals.crystalButtonGrid1, "Entry " + i));
 				With<BoxCollider>(Child<UITownCrystalShopWindowEntryLayout2>(crystals.crystalButtonGrid2, "Entry " + i));
 			}
-			return window;
 		}
 	}
 }

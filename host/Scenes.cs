@@ -536,7 +536,8 @@ namespace Host
 		// The editor's layout: the camera over the grid (from its left end to the waves past its right
 		// end), the grid's and the waves' colliders the taps hit, the palette's towers (the player's top
 		// three), barrier, sell and repair buttons, the squad slots (warriors, archers, mages) in the
-		// waves menu, and the destroy button that DefenseNode shows over a selected piece.
+		// waves menu, the shop button with the editor's crystal shop, and the destroy button that
+		// DefenseNode shows over a selected piece.
 		static void DefenseWiring(Camera camera, DefenseContructor.DefenseGrid grid, DefenseContructor.DefenseWaves waves, DefenseConstructorHUD hud)
 		{
 			DefenseContructor.DefenseCamera flying = camera.GetComponent<DefenseContructor.DefenseCamera>();
@@ -562,6 +563,10 @@ namespace Host
 			for (int i = 0; i < squads.Length; i++)
 				Child<DefenseContructor.DefenseSquadSlotSetContent>(hud.wavesMenu.transform, "Squad button " + (i + 1)).object_id = squads[i];
 			Child<UIButton>(hud.crystal, "Button");
+			With<ShowCrystalShopWindow>(hud.crystalShopButton);
+			Menus.CrystalEntries(hud.crystalShopWindow);
+			UnityEngine.Object.DestroyImmediate(hud.crystalShopWindow.battlePlayer.gameObject);
+			hud.crystalShopWindow.battlePlayer = null;
 			Hints(hud.showMeHow);
 			UIButton destroy = Prefab<UIButton>("Destroy tower button");
 			destroy.GetComponent<BoxCollider>().size = new Vector3(2, 2, 2);

@@ -17,6 +17,10 @@ public class ShowCrystalShopWindow : MonoBehaviour {
 	        return;
 	    }
 
-        PlayerTownStructure.thisStatic.shopWindow.ShowShop(type);
+        // The defense constructor has only its crystal shop.
+        if (PlayerTownStructure.thisStatic != null)
+            PlayerTownStructure.thisStatic.shopWindow.ShowShop(type);
+        else
+            DefenseConstructorHUD.instance.crystalShopWindow.Show();
 	}
 }

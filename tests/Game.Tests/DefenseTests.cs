@@ -159,6 +159,12 @@ namespace Game.Tests
 			{
 				DefenseConstructorHUD hud = DefenseConstructorHUD.instance;
 				int crystals = h.server.State.wallet.crystal;
+				// The HUD's shop button opens the editor's own crystal shop.
+				Assert.True(h.Tap("crystalShopButton"));
+				h.Frames(2);
+				Assert.True(hud.crystalShopWindow.gameObject.activeInHierarchy);
+				Assert.True(h.Tap("Close button"));
+				h.Frames(10);
 				Touch(h, "Node Z02 X20");
 				Assert.True(h.Tap("1 Tower 1 button"));
 				int price = int.Parse(hud.showMeHow.buyResources.crystalsValue.text);
