@@ -96,9 +96,9 @@ public class UITownMapBuildingStructureResource : MonoBehaviour
 				return 0;
 			}
 
-			// Integer seconds. For example, oncePer 240 and 10 units short give 2400 / 120 = 20 s,
-			// returned as 20000.
-			long secondsLeft = (oncePer * maxValue90 - oncePer * CurrentValue) / 120;
+			// Integer seconds at CurrentValue's rate, oncePer / 100 s a unit. For example, oncePer 240
+			// and 10 units short give 2400 / 100 = 24 s, returned as 24000.
+			long secondsLeft = (oncePer * maxValue90 - oncePer * CurrentValue) / 100;
 			
 			return secondsLeft * 1000;
 		}
@@ -111,7 +111,7 @@ public class UITownMapBuildingStructureResource : MonoBehaviour
 			{
 				return -1;
 			}
-			return (oncePer * MaximumValue - oncePer * CurrentValue) / 120;
+			return (oncePer * MaximumValue - oncePer * CurrentValue) / 100;
 		}
 	}
 	
