@@ -59,8 +59,7 @@ public class TownQuestsChecker : MonoBehaviour
     public static bool SetUnit2Defense (int id) {
         bool found = false;
         foreach (models.user.defense.Wave waveItr in models.user.UserModel.Instance.defense2.waves) {
-            // Only each wave's first unit is compared.
-            if(waveItr.units[0]==id){
+            if(System.Array.IndexOf(waveItr.units, id) >= 0){
                 found = true;
                 break;
             }
